@@ -1,0 +1,42 @@
+using System;
+using System.Linq;
+using Dapper;
+using InvPlusDBProvider.Entity;
+using NLog;
+using InvPlusDBProvider.Operations;
+using LocalResources;
+
+
+namespace InvPlusDBProvider
+{
+    public partial class SQLHelperInvPlus : IDBProvider.ISqlHelper
+    {
+        #region Batch
+        public Int64? getItemByBatchNo(string batchNo)
+        {
+            var data = DbInstnace.DbConnection.Query<Int64?>(string.Format(SQL_GetBarcodeByBatchNo, batchNo?.Replace("'", "''")));
+            Int64? s = data.FirstOrDefault();
+            return s.HasValue ? s.Value : (Int64?)null;
+        }
+        #endregion
+
+        #region Operation
+        //Support for provider customFields
+
+        public object getItemByBatchNoCustomFields(Int64 Item_Id, string batchNo)
+        {
+            var data = DbInstnace.DbConnection.Query<object>(string.Format(getItemByBatchNoCustomField ,Item_Id,batchNo?.Replace("'", "''")));
+            object s = data.FirstOrDefault();
+            if (s != null)
+            {
+                return s;
+            }
+            else
+            {
+                return null;
+            }
+        }
+        #endregion
+
+    }
+}

@@ -5,10 +5,8 @@ using System.Security.Permissions;
 using IDBProvider;
 using Dapper;
 using System.Dynamic;
-using Business.Data.Accounts;
 using System.Data.Common;
 using Business.Data.Common;
-using Common.Reports;
 
 namespace InvPlusDBProvider
 {

@@ -5,11 +5,9 @@ using System.Collections.Generic;
 using System.Data.SQLite;
 using System.Linq;
 using Business.Data;
-using Business.Data.Account;
 using Common;
 using Common.Utilities;
 using Dapper;
-using DBProviderBase;
 using IDBProvider;
 using NLog.LayoutRenderers;
 

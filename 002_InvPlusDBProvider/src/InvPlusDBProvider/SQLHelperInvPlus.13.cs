@@ -5,7 +5,6 @@ using Business.Data;
 using Business.Data.Common;
 using Common.Utilities;
 using Dapper;
-using DBProviderBase;
 
 namespace InvPlusDBProvider
 {

@@ -6,11 +6,9 @@ using Business.Data;
 using Business.Data.Common;
 using Common.Utilities;
 using Dapper;
-using DBProviderBase;
 using IDBProvider;
 using NLog;
 using System.Text;
-using LocalResources.Resources;
 
 namespace InvPlusDBProvider
 {

@@ -1,9 +1,7 @@
 using System;
 using System.Linq;
 using Dapper;
-using InvPlusDBProvider.Entity;
 using NLog;
-using InvPlusDBProvider.Operations;
 using LocalResources;
 
 

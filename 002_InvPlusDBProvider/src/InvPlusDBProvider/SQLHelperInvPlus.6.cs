@@ -6,7 +6,6 @@ using System.Data.SQLite;
 using System.Linq;
 using Dapper;
 using System.Data.SqlClient;
-using DBProviderBase;
 using NLog;
 using Business.Data;
 using System.Dynamic;

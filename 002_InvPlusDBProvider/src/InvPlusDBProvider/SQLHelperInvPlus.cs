@@ -1,8 +1,6 @@
 using System.Linq;
 using IDBProvider;
-using DBProviderBase;
 using Dapper;
-using InvPlus.Models;
 
 
 namespace InvPlusDBProvider

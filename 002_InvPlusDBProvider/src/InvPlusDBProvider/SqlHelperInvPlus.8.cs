@@ -1,9 +1,7 @@
 using Business.Data;
 using Business.Data.Common;
-using Business.Data.ModuleFunctions;
 using Common.Utilities;
 using Dapper;
-using DBProviderBase;
 using IDBProvider;
 using NLog;
 using System;

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Data.SQLite;
 using System.Data;
 using Dapper;
-using TALDAREN;
 using Common;
 using NLog;
 using LocalResources;

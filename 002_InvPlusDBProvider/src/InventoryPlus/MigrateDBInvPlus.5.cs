@@ -15,7 +15,6 @@ namespace InventoryPlus
 {
     public partial class MigrateDBInvPlus
     {
-        DBHelperInvPlus DbInstnace;
         /// <summary>
         /// Upgrades the file to this version in three steps, each run only while its marker column
         /// is missing, so the method can run again on a file that has already moved past some

@@ -1,5 +1,3 @@
-using Common.Logger;
-using LocalResources.Messaging.Messages.LocalDBAccess;
 
 namespace InventoryPlus
 {

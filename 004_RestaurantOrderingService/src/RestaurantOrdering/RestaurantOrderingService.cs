@@ -7,8 +7,6 @@ using System.ServiceModel.Description;
 using InventoryPlusPlugIn;
 using System.Configuration;
 using RestaurantOrderingService.Data;
-using RestaurantOrdering.Models;
-using RestaurantOrdering.Helper;
 using System.Diagnostics;
 using System.Threading.Tasks;
 

@@ -179,7 +179,7 @@ namespace InvPlusDBProvider
                     }
                     if (selectedItem.stock_type == 1)
                     {
-                        string fifo = GlobalProperty.Instance.SystemParameter.Where(s => s.SystemParameterID == (int)SystemParameters.LC_Calculation_Formula).Select(s => s.Value).DefaultIfEmpty("1").First();
+                        string fifo = GlobalProperty.Instance.SystemParameter.Where(s => s.SystemParameterID == (int)SystemParameters.StockValuationType).Select(s => s.Value).DefaultIfEmpty("1").First();
 
                         ItemStockRpt.amount_OB = GetStockValueForNonBatch(Convert.ToInt32(fifo), selectedItem, lstStockValueDB, itmUom, (ItemStockRpt.qty_OB ?? 0) + (ItemStockRpt.qty_OB_free ?? 0), "OB", fromDate.CompareTo(GlobalProperty.Instance.FyearStart) == 0);
                         ItemStockRpt.amount_CB = GetStockValueForNonBatch(Convert.ToInt32(fifo), selectedItem, lstStockValueDB, itmUom, ItemStockRpt.Net_qty_CB ?? 0, "CB",  fromDate.CompareTo(GlobalProperty.Instance.FyearStart) == 0);

@@ -199,7 +199,7 @@ namespace InvPlusDBProvider
                 results.ForEachParallel(s =>
                 {
                     s.items = head;
-                    s.Head = head.head;
+                    s.Head = head.name;
                     s.Group_Id = head.Group_Id;
                     s.credit = s.credit ?? 0;
                     s.debit = s.debit ?? 0;

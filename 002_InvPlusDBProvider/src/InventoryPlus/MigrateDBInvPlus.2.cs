@@ -206,13 +206,12 @@ namespace InventoryPlus
                             cnn.Execute("update company  set Currency_No_Of_DecimalPlace=2, Currency_No_Of_DecimalPlace_AmountWord=2, Currency_Symbol=@CurrencySymbol, Currency_Formal_Name=@ISOCurrencySymbol, Currency_Rep_Word_After_Decimal='paise'  ", new { LocalCulture.CurrencySymbol, LocalCulture.ISOCurrencySymbol });
                         }
 
-                    // Items.code was already added in the block above, so this check finds the
-                    // column and the three statements below are skipped.
+                    // Items.code was already added in the block above, so allow_Nill_Stock marks
+                    // this block.
                     Columnchek = cnn.Query("PRAGMA table_info(Items)");
                     if (Columnchek != null)
-                        if (Columnchek.Where(s => s.name == "code").Count() == 0)
+                        if (Columnchek.Where(s => s.name == "allow_Nill_Stock").Count() == 0)
                         {
-                            cnn.Execute(@"alter TABLE Items ADD code  VARCHAR (30)");
                             cnn.Execute(@"alter TABLE Items ADD allow_Nill_Stock BOOLEAN");
                             cnn.Execute(@"alter TABLE defaults ADD enable_item_name_edit_in_sales BOOLEAN");
                         }

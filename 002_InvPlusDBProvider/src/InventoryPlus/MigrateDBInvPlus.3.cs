@@ -526,6 +526,7 @@ namespace InventoryPlus
                                 cn.Execute("alter TABLE Brokerage ADD is_deleted BOOLEAN;");
                                 cn.Execute("alter TABLE BOM_Header ADD is_deleted BOOLEAN;");
                                 cn.Execute("alter TABLE Heads ADD is_deleted BOOLEAN;");
+                                cn.Execute("update Heads set is_deleted=0;");
                                 cn.Execute("alter TABLE Interests_parameter ADD is_deleted BOOLEAN;");
                                 cn.Execute("alter TABLE Interests_parameter ADD modifiedBy  INTEGER;");
                                 cn.Execute("alter TABLE Interests_parameter ADD modifiedOn  DATETIME;");

@@ -772,7 +772,7 @@ namespace InventoryPlus {
                                                                    phone,
                                                                    Email
                                                                )
-                                                               SELECT Branch_Id,
+                                                               SELECT 1,
                                                                       bill_no,
                                                                       bill_dt,
                                                                       Head_Id,
@@ -798,6 +798,18 @@ namespace InventoryPlus {
 
 
                                 PRAGMA foreign_keys = 1; ");
+                                // The branch, batch, table and kitchen-status columns that the
+                                // stock, estimation and restaurant queries read.
+                                connection.Execute(@"alter TABLE Stock_register ADD Branch_Id INTEGER DEFAULT (1);
+                                alter TABLE Stock_register ADD Unique_Batch_ID VARCHAR (100);
+                                alter TABLE Estimation_header ADD Branch_Id INTEGER DEFAULT (1);
+                                alter TABLE Estimation_header ADD Loc_Id INTEGER;
+                                alter TABLE Estimation_details ADD Branch_Id INTEGER DEFAULT (1);
+                                alter TABLE Estimation_details ADD splFld1 VARCHAR (100);
+                                alter TABLE Estimation_details ADD splFld2 VARCHAR (100);
+                                alter TABLE Brokerage ADD Branch_Id INTEGER DEFAULT (1);
+                                alter TABLE Locations ADD splFld1 VARCHAR (100);
+                                alter TABLE Locations ADD splFld2 VARCHAR (100);");
                             }
                         }
                         // The version is written inside the same transaction, so it advances only

@@ -1,4 +1,6 @@
 
+using System.IO;
+
 namespace InventoryPlus
 {
     public partial class MigrateDBInvPlus
@@ -8,6 +10,7 @@ namespace InventoryPlus
         /// assigns it.
         /// </summary>
         InvPlusDBProvider.DBHelperInvPlus DbInstnace;
+        private readonly NLog.Logger _logger = NLog.LogManager.GetCurrentClassLogger();
 
 
         public MigrateDBInvPlus()
@@ -22,6 +25,14 @@ namespace InventoryPlus
 
         public void updateToVer0001(string ver, string currentVer)
         {
+        }
+
+        /// <summary>
+        /// Copies the database file beside itself, named after the version, e.g. "Shop.2-5-10.bak".
+        /// </summary>
+        void takeBackupOfDataFile(string ver)
+        {
+            File.Copy(DbInstnace.DBCompanyNamePath, Path.ChangeExtension(DbInstnace.DBCompanyNamePath, ver + ".bak"), true);
         }
 
     }

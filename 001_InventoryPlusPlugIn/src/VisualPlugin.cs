@@ -97,6 +97,7 @@ namespace InventoryPlusPlugIn
 
         AmazonSMS = 12,
         WeighingScale = 13,
+        DeleteBill = 14,
 
 
     }

@@ -59,7 +59,7 @@ namespace RestaurantOrdering
             {
                 // A new list is returned on every read, so changes a caller makes to it are not
                 // kept.
-                return new List<PluginType>() { PluginType.Restaurant };
+                return new List<PluginType>() { PluginType.RestaurantBooking };
             }
         }
         public dynamic param { get { return _param; } set { _param = value; } }
@@ -153,7 +153,9 @@ namespace RestaurantOrdering
                 ServiceMetadataBehavior SMbehavior = new ServiceMetadataBehavior();
                 SMbehavior.HttpGetEnabled = true;
                 SMbehavior.HttpGetUrl = BaseUri;
-                SMbehavior.MetadataExporter.PolicyVersion = PolicyVersion.Policy15;
+                // Set through reflection: Mono's MetadataExporter has no settable PolicyVersion, and
+                // a direct call would fail this whole method before it runs.
+                typeof(MetadataExporter).GetProperty("PolicyVersion")?.GetSetMethod()?.Invoke(SMbehavior.MetadataExporter, new object[] { PolicyVersion.Policy15 });
                 InventoryPlusServer.Description.Behaviors.Add(SMbehavior);
 
                 // Run the service.  

@@ -86,7 +86,7 @@ namespace RestaurantOrdering
         {
             // Only heads from these four group ids are listed as customers; a null is_deleted
             // counts as not deleted.
-            return DBHelper.Instance.DbConnection.Query<Customers>("select h.Id, h.head from Heads h  where h.Group_Id in (20,43,18,31) and " + DBHelper.Instance.NullString + "(h.is_deleted,0)=0 order by h.name").ToList();
+            return DBHelper.Instance.DbConnection.Query<Customers>("select h.Head_Id as Id, h.name from Heads h  where h.Group_Id in (20,43,18,31) and " + DBHelper.Instance.NullString + "(h.is_deleted,0)=0 order by h.name").ToList();
         }
         /// <summary>
         /// On no match, id is -1 and the result is false.

@@ -161,12 +161,16 @@ namespace RestaurantOrderingService.View
 
         private void applyCardView()
         {
+            grdProducts.View = ProductView;
         }
 
 
         private void applyTableView()
         {
-
+            // TableView, the field, is the tables grid's card view; this is the grid layout type.
+            var tableLayout = new DevExpress.Xpf.Grid.TableView() { ShowGroupPanel = false };
+            tableLayout.CellValueChanged += ProductView_CellValueChanged;
+            grdProducts.View = tableLayout;
         }
 
         /// <summary>

@@ -21,7 +21,7 @@ namespace InvPlusDBProvider
                                         objParty.Head_Id, type, additionalWhareClause)).Select(s => new Invoice_BillWise_payment()
                                         {
                                             party_id = objParty.Head_Id,
-                                            Purchase_bill_no = s.bill_no,
+                                            Purchase_bill_no = s.Purchase_bill_no,
                                             bill_dt = Convert.ToDateTime(s.bill_dt),
                                             bill_type = s.bill_type,
                                             balance = Convert.ToDecimal(s.bal_amount),

@@ -135,6 +135,7 @@ CREATE TABLE Heads (
     GSTin_no         TEXT,
     state            TEXT,
     interstate_party INTEGER,
+    credit_period    INTEGER,
     createdBy        INTEGER,
     createdOn        DATETIME,
     modifiedBy       INTEGER,

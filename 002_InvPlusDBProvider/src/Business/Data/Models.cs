@@ -225,8 +225,8 @@ namespace Business.Data
         public DateTime? bill_dt { get; set; }
         public string type { get; set; }
         public string hsn_Code { get; set; }
-        public long head_id { get; set; }
-        public long group_id { get; set; }
+        public long? head_id { get; set; }
+        public long? group_id { get; set; }
         public string party { get; set; }
         public string party_GSTNo { get; set; }
         public decimal primary_tax_per { get; set; }

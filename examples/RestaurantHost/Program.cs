@@ -25,13 +25,13 @@ namespace RestaurantHost
             // A TypeCatalog: under Mono an AssemblyCatalog fails on an assembly that holds WPF types.
             var container = new CompositionContainer(new TypeCatalog(typeof(RestaurantOrdering.RestaurantOrderingService)));
             IVisualPlugin plugin = container.GetExportedValue<IVisualPlugin>();
+            plugin.Connection = "Data Source=" + path;
             plugin.RaisePluginEvent += (sender, e) =>
             {
                 var order = ((dynamic)e.param).orderDetails as Business.Data.Estimation_header;
                 Console.WriteLine("Plug-in event " + e.pluginType + ": order " + order?.bill_no + " for table " + order?.Loc_Id + ", " + (order?.EstimationDetails?.Count ?? 0) + " lines");
             };
             GlobalProperty.Instance.BranchId = 1;
-            plugin.Connection = "Data Source=" + path;
             // GetView() is not called: it makes a WPF page, and WPF does not run under Mono.
             Console.WriteLine("Plug-in " + plugin.Name + " serves http://localhost:" + ((dynamic)plugin.param).Port + "/Booking");
             Console.WriteLine("Press Enter to stop.");

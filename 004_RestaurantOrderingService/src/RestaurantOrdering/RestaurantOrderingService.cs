@@ -45,7 +45,7 @@ namespace RestaurantOrdering
                     // Setting the connection pushes it into the shared DBHelper singleton. Only a
                     // changed value is forwarded, so assigning the same string again does nothing.
                     DBHelper.Instance._ConnectionString = value;
-                    DBHelper.Instance.EstimationTrigerParentMethodhandler = RaisePluginEvent;
+                    DBHelper.Instance.EstimationTrigerParentMethodhandler = (sender, e) => RaisePluginEvent?.Invoke(sender, e);
                 }
             }
         }
@@ -102,13 +102,16 @@ namespace RestaurantOrdering
 
                 // The host, the companion start and the file checks run on a background task, so
                 // the constructor returns before the service is listening. Failures inside that
-                // task are logged there and never reach the caller.
-                Task task = new Task((obj) => ActivateService(param),"StartBackgroundTasks");
+                // task are logged there and never reach the caller. The task has a thread of its
+                // own: Mono's WCF leaves a transaction scope on the thread that opens the host,
+                // which would break later database calls on a shared pool thread.
+                Task task = new Task((obj) => ActivateService(param),"StartBackgroundTasks", TaskCreationOptions.LongRunning);
                 task.Start();                
-                // This wires DBHelper notifications to this plugin's RaisePluginEvent. The
+                // This wires DBHelper notifications to this plugin's RaisePluginEvent, read when
+                // each one is raised, so handlers the host adds later receive it too. The
                 // Connection setter repeats it, so the last instance to set either one receives
                 // the events.
-                DBHelper.Instance.EstimationTrigerParentMethodhandler = RaisePluginEvent;
+                DBHelper.Instance.EstimationTrigerParentMethodhandler = (sender, e) => RaisePluginEvent?.Invoke(sender, e);
             }
             catch (Exception ex)
             {

@@ -145,8 +145,9 @@ namespace RestaurantOrdering
 
         public List<Items> GetAllItems()
         {
-            // Same columns and filters as GetAllProducts plus photo, but with no rate lookup.
-            return DBHelper.Instance.DbConnection.Query<Items>("select i.Id, trim((" + DBHelper.Instance.NullString + "(name,'') ||' '||  " + DBHelper.Instance.NullString + "(packing,''))) as name," + DBHelper.Instance.NullString + "(i.code,'') as code," + DBHelper.Instance.NullString + "(i.alias,'') as alias," + DBHelper.Instance.NullString + "(i.unit,1) as unit, " + DBHelper.Instance.NullString + "(ig.group_name,'') as group_name, ic.Category_name as category_name, photo from items i inner join item_groups ig on i.group_id=ig.id left join Item_Category ic on i.category_Id=ic.Id  where i.is_deleted=0 order by i.name").ToList(); 
+            // Same columns and filters as GetAllProducts plus the category id and photo, which
+            // the kitchen dashboard copies onto each dish, but with no rate lookup.
+            return DBHelper.Instance.DbConnection.Query<Items>("select i.Id, trim((" + DBHelper.Instance.NullString + "(name,'') ||' '||  " + DBHelper.Instance.NullString + "(packing,''))) as name," + DBHelper.Instance.NullString + "(i.code,'') as code," + DBHelper.Instance.NullString + "(i.alias,'') as alias," + DBHelper.Instance.NullString + "(i.unit,1) as unit, " + DBHelper.Instance.NullString + "(ig.group_name,'') as group_name, ic.Category_name as category_name, i.category_Id, photo from items i inner join item_groups ig on i.group_id=ig.id left join Item_Category ic on i.category_Id=ic.Id  where i.is_deleted=0 order by i.name").ToList(); 
         }
         
         /// <summary>

@@ -245,6 +245,8 @@ namespace RestaurantOrderingService.View
                         // Table names come from the cached locations; a loc_Id with no match gets
                         // an empty name.
                         s.TableName = Vm.objLocations.Where(sl => sl.loc_Id == s.loc_Id).Select(sl => sl.TableName).DefaultIfEmpty("").FirstOrDefault();
+                        // The cards show the booking time as text.
+                        s.BookedTime = s.BookedDateTime?.ToShortTimeString();
                     });
                 }
                 grdTables.ItemsSource = ordersTables;

@@ -128,6 +128,17 @@ namespace InventoryPlus.Tests
         }
 
         [Fact]
+        public void StockValueOfABatchItemAddsUpEachBatchAtItsCost()
+        {
+            var helper = ProviderData.Create(out _);
+
+            var stock = helper.getStockValueByItem(helper.getItem(2), GlobalProperty.Instance.FyearStart, GlobalProperty.Instance.FyearEnd).Single();
+
+            Assert.Equal(new[] { ("S-B1", 6m, 120m), ("S-B2", 5m, 110m) }, stock.BatchWiseStock.Select(s => (s.Unique_Batch_ID, s.Net_qty_CB.Value, s.amount_CB.Value)));
+            Assert.Equal((11m, 230m), (stock.Net_qty_CB.Value, stock.amount_CB.Value));
+        }
+
+        [Fact]
         public void LedgerBalanceNetsAPartysDebitsAndCredits()
         {
             var helper = ProviderData.Create(out string path);

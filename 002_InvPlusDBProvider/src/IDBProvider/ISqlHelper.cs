@@ -1,10 +1,9 @@
 namespace IDBProvider
 {
     /// <summary>
-    /// A database provider's queries and reports, as the application calls them.
+    /// A database provider's queries and reports, as the application holds them.
     /// </summary>
     public interface ISqlHelper
     {
-        void SetBranchId(long branchId);
     }
 }

@@ -49,13 +49,7 @@ namespace Common.Utilities
         /// </summary>
         public List<General_Ledger> GetRunningBalance(List<General_Ledger> lines)
         {
-            decimal balance = 0;
-            foreach (var line in lines)
-            {
-                balance += (line.debit ?? 0) - (line.credit ?? 0);
-                line.balance = balance;
-            }
-            return lines;
+            return RunningBalance(lines, 1);
         }
 
         /// <summary>
@@ -63,10 +57,15 @@ namespace Common.Utilities
         /// </summary>
         public List<General_Ledger> GetRunningBalanceCash(List<General_Ledger> lines)
         {
+            return RunningBalance(lines, -1);
+        }
+
+        static List<General_Ledger> RunningBalance(List<General_Ledger> lines, int sign)
+        {
             decimal balance = 0;
             foreach (var line in lines)
             {
-                balance += (line.credit ?? 0) - (line.debit ?? 0);
+                balance += sign * ((line.debit ?? 0) - (line.credit ?? 0));
                 line.balance = balance;
             }
             return lines;

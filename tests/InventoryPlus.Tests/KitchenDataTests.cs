@@ -45,8 +45,8 @@ namespace InventoryPlus.Tests
 
             Assert.True(RestaurantServiceBL.Instance.UpdateStatus(bill7));
 
-            var statuses = CompanyDatabase.Query<(long, long, string)>(path, "select bill_no, Branch_Id, splFld2 from Estimation_details order by bill_no, Item_Id");
-            Assert.Equal(new[] { (7L, 1L, "3"), (7L, 1L, "3"), (8L, 1L, null), (9L, 1L, null), (10L, 2L, null) }, statuses);
+            var statuses = CompanyDatabase.Query<(long, long, string)>(path, "select bill_no, Branch_Id, splFld2 from Estimation_details order by bill_no, Branch_Id, Item_Id");
+            Assert.Equal(new[] { (7L, 1L, "3"), (7L, 1L, "3"), (7L, 2L, null), (8L, 1L, null), (9L, 1L, null), (10L, 2L, null) }, statuses);
         }
     }
 }

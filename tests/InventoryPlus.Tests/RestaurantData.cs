@@ -17,8 +17,8 @@ namespace InventoryPlus.Tests
     /// Drinks (2) and deleted Old (3); items Tea (1, Drinks, rate 20), Soup Bowl (2, rate 90),
     /// deleted Gone (3); brokers Anil, Bala (branch 2), deleted Chitra; users waiter/pw (1) and
     /// deleted old; tables T1 (2), T2 (3), deleted Gone (4) beside the steps' Primary (1); customer Ravi (10), deleted Old (11);
-    /// open orders 7 (T1: 2 Tea "1", 1 Soup) and 8 (T2: 1 Tea), billed order 9, and order 10 of
-    /// branch 2.
+    /// open orders 7 (T1: 2 Tea "1", 1 Soup) and 8 (T2: 1 Tea), billed order 9, and orders 7 (4 Soup)
+    /// and 10 of branch 2.
     /// </summary>
     static class RestaurantData
     {
@@ -35,9 +35,9 @@ insert into Users (Id, Username, Password, Default_Loc_Id, is_deleted) values (1
 insert into Locations (Id, name, splFld1, splFld2, is_deleted) values (2, 'T1', '5', 'True', 0), (3, 'T2', null, null, 0), (4, 'Gone', null, 'TRUE', 1);
 insert into Heads (Head_Id, name, Group_Id, is_deleted) values (10, 'Ravi', 18, 0), (11, 'Old', 18, 1);
 insert into Estimation_header (bill_no, bill_dt, Loc_Id, Branch_Id, sales_bill_no) values
- (7, '2020-06-01 12:30:00', 2, 1, null), (8, '2020-06-01 12:40:00', 3, 1, 0), (9, '2020-06-01 11:00:00', 2, 1, 55), (10, '2020-06-01 12:00:00', 2, 2, null);
+ (7, '2020-06-01 12:30:00', 2, 1, null), (8, '2020-06-01 12:40:00', 3, 1, 0), (9, '2020-06-01 11:00:00', 2, 1, 55), (7, '2020-06-01 12:05:00', 2, 2, null), (10, '2020-06-01 12:00:00', 2, 2, null);
 insert into Estimation_details (bill_no, Head_Id, Item_Id, rate, qty, splFld2, Branch_Id) values
- (7, 10, 1, 20, 2, '1', 1), (7, 10, 2, 90, 1, null, 1), (8, 1, 1, 20, 1, null, 1), (9, 1, 2, 90, 1, null, 1), (10, 1, 1, 20, 1, null, 2);");
+ (7, 10, 1, 20, 2, '1', 1), (7, 10, 2, 90, 1, null, 1), (8, 1, 1, 20, 1, null, 1), (9, 1, 2, 90, 1, null, 1), (7, 1, 2, 90, 4, null, 2), (10, 1, 1, 20, 1, null, 2);");
             GlobalProperty.Instance.BranchId = 1;
             return path;
         }

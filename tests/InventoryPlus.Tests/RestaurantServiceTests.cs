@@ -26,6 +26,7 @@ namespace InventoryPlus.Tests
                 var order = client.GetOrderById(7);
                 Assert.Equal((2L, 2), (order.Loc_Id, order.EstimationDetails.Count));
                 Assert.Equal(new[] { (1L, 2m, "1"), (2L, 1m, null) }, order.EstimationDetails.Select(s => (s.Item_Id, s.qty, s.splFld2)));
+                Assert.Null(client.GetOrderById(10));
                 Assert.True(client.ValidateLogin("waiter", "pw", out long id));
                 Assert.Equal(1, id);
             }
@@ -52,7 +53,7 @@ namespace InventoryPlus.Tests
 
                 Assert.False(client.SaveOrder(new Estimation_header() { bill_no = 12, Loc_Id = 2, EstimationDetails = new List<Estimation_details>() { new Estimation_details() { Item_Id = 1, qty = 3 } } }));
 
-                Assert.Equal(PluginType.DeleteBill, raised.Single().pluginType);
+                Assert.Equal(PluginType.RestaurantBooking, raised.Single().pluginType);
                 Estimation_header sent = ((dynamic)raised[0].param).orderDetails;
                 Assert.Equal((12L, 2L, 3m), (sent.bill_no, sent.Loc_Id, sent.EstimationDetails.Single().qty));
             }

@@ -175,8 +175,8 @@ namespace RestaurantOrdering
                 {
                     ProcessStartInfo proc = new ProcessStartInfo();
                     proc.FileName = param.AppLocation;
-                    // Output and error are redirected, but nothing here reads them. If the child
-                    // process writes a lot, it can block once the pipe buffers fill.
+                    // Output and error are redirected and drained, unread, once the process has
+                    // started, so the child never blocks on a full pipe.
                     proc.RedirectStandardOutput = true;
                     proc.RedirectStandardError = true;
                     // UseShellExecute must be false for the output to be redirected.
@@ -185,6 +185,8 @@ namespace RestaurantOrdering
                     proc.CreateNoWindow = true;
                     proc.WindowStyle = ProcessWindowStyle.Hidden;                      
                     orderSystemProcess = Process.Start(proc);
+                    orderSystemProcess.BeginOutputReadLine();
+                    orderSystemProcess.BeginErrorReadLine();
                 }
                 else
                 {
@@ -260,8 +262,9 @@ namespace RestaurantOrdering
         public event EventHandler<PluginEventArgs> RaisePluginEvent;
 
         /// <summary>
-        /// Closes the host before killing the companion process. All exceptions are swallowed,
-        /// including Kill on a process that has already exited.
+        /// Closes the host before killing the companion process; a host that fails to close, such
+        /// as a faulted one, is aborted instead. All exceptions are swallowed, including Kill on a
+        /// process that has already exited.
         /// </summary>
         public void Dispose()
         {
@@ -269,7 +272,8 @@ namespace RestaurantOrdering
             {
                 if (InventoryPlusServer != null)
                 {
-                    InventoryPlusServer.Close();
+                    try { InventoryPlusServer.Close(); }
+                    catch { InventoryPlusServer.Abort(); }
                 }
                 InventoryPlusServer = null;
                 if (orderSystemProcess != null)

@@ -119,6 +119,9 @@ namespace RestaurantOrdering
         public Estimation_header GetOrderById(long orderId)
         {
             var est = DBHelper.Instance.DbConnection.Query<Estimation_header>("select * from Estimation_header where Branch_Id=" + GlobalProperty.Instance.BranchId + " and bill_no = " + orderId).FirstOrDefault();
+            // No such order in this branch gives null, with no details to load.
+            if (est == null)
+                return null;
             // rowid is returned as id so UpdateStatus can address each detail row.
             est.EstimationDetails = DBHelper.Instance.DbConnection.Query<Estimation_details>("select rowid as id, Head_Id, bill_no, Item_Id,rate,qty, splFld1, splFld2 from Estimation_details where Branch_Id=" + GlobalProperty.Instance.BranchId + " and bill_no = " + orderId).ToList();
             return est;
@@ -136,7 +139,7 @@ namespace RestaurantOrdering
                 objParam.orderDetails = orderDetails;
 
                 var PluginArgs = new PluginEventArgs();
-                PluginArgs.pluginType = PluginType.DeleteBill;
+                PluginArgs.pluginType = PluginType.RestaurantBooking;
                 PluginArgs.param = objParam;
                 DBHelper.Instance.EstimationTrigerParentMethodhandler(this, PluginArgs);
             }
@@ -156,7 +159,7 @@ namespace RestaurantOrdering
         /// </summary>
         public List<ListOfAllOrderedProducts> GetAllOrderedItems(string condition="")
         {
-            return DBHelper.Instance.DbConnection.Query<ListOfAllOrderedProducts>("select ed.rowid as Id,Item_Id,qty,eh.Loc_Id,ed.splFld1,ed.splFld2, eh.bill_no,eh.bill_dt from Estimation_details as ed inner join Estimation_header as eh on ed.bill_no=eh.bill_no where eh.Branch_Id=" + GlobalProperty.Instance.BranchId + " and " + DBHelper.Instance.NullString + "(sales_bill_no,0)==0 " + condition).ToList();
+            return DBHelper.Instance.DbConnection.Query<ListOfAllOrderedProducts>("select ed.rowid as Id,Item_Id,qty,eh.Loc_Id,ed.splFld1,ed.splFld2, eh.bill_no,eh.bill_dt from Estimation_details as ed inner join Estimation_header as eh on ed.bill_no=eh.bill_no and ed.Branch_Id=eh.Branch_Id where eh.Branch_Id=" + GlobalProperty.Instance.BranchId + " and " + DBHelper.Instance.NullString + "(sales_bill_no,0)==0 " + condition).ToList();
         }
 
         public bool UpdateStatus(List<ListOfAllOrderedProducts> itmColl)

@@ -48,6 +48,8 @@ namespace RestaurantOrderingService.View
         {
             InitializeComponent();
             this.Loaded += KitchenDashboard_Loaded;
+            // Leaving the page stops the refresh; loading it again starts it.
+            this.Unloaded += (sender, e) => timer.Stop();
         }
 
 
@@ -69,8 +71,10 @@ namespace RestaurantOrderingService.View
             Vm.objLocations = RestaurantServiceBL.Instance.GetAllLocations();
             LoadAllOrderedReceipes();
             // Interval and handler are set before Start so the first tick arrives a minute after
-            // the initial load.
+            // the initial load. The handler is taken off first, so a page loaded again still
+            // reloads once a tick.
             timer.Interval = TimeSpan.FromSeconds(60);
+            timer.Tick -= timer_Tick;
             timer.Tick += timer_Tick;
             timer.Start();
         }

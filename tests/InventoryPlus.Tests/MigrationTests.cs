@@ -21,17 +21,20 @@ namespace InventoryPlus.Tests
         public void Step2510ShiftsGroupIdsAndRebuildsUnitTypes()
         {
             string path = CompanyDatabase.NewSchemaFile();
-            CompanyDatabase.Execute(path, @"insert into Item_groups (Id, group_name, stock_type) values (1, 'Grocery', 1);
+            CompanyDatabase.Execute(path, @"insert into Item_groups (Id, group_name, stock_type, under) values (1, 'Grocery', 1, null), (2, 'Rice', 1, 1);
                 insert into unit_type (type, decimal_part) values ('Kg', 3);
                 insert into Items (Id, name, gpname, unit) values (7, 'Rice', 'Grocery', 'Kg');");
 
             RunStep(path, 0);
 
-            Assert.Equal(new long[] { 1, 2 }, CompanyDatabase.Query<long>(path, "select Id from Item_groups order by Id"));
+            Assert.Equal(new (long, long?)[] { (1, null), (2, null), (3, 2) }, CompanyDatabase.Query<(long, long?)>(path, "select Id, under from Item_groups order by Id"));
             Assert.Equal("Primary", CompanyDatabase.Query<string>(path, "select group_name from Item_groups where Id=1").Single());
             Assert.Equal(2, CompanyDatabase.Query<long>(path, "select group_Id from Items where Id=7").Single());
             long kg = CompanyDatabase.Query<long>(path, "select Id from unit_type where name='Kg' and symbol='Kg' and decimal_part=3").Single();
             Assert.Equal(kg, CompanyDatabase.Query<long>(path, "select unit from Items where Id=7").Single());
+            Assert.True(CompanyDatabase.HasColumn(path, "Items", "allow_Nill_Stock"));
+
+            RunStep(path, 0);
         }
 
         [Fact]
@@ -69,8 +72,16 @@ namespace InventoryPlus.Tests
             string path = CompanyDatabase.NewSchemaFile();
             CompanyDatabase.Execute(path, "insert into Heads (Head_Id, name, Group_Id, ob, obtype) values (10, 'Ravi', 18, 250, 'CR'), (11, 'Bank', 18, 75.5, 'DR')");
             CompanyDatabase.Upgrade(path, 0, 3);
-
-            RunStep(path, 3);
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                RunStep(path, 3);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
 
             var ob = CompanyDatabase.Query<(long, decimal, decimal, string)>(path, "select Head_Id, debit, credit, date(date) from cashbook where vratype='OB' and Head_Id in (10, 11) order by Head_Id").ToList();
             Assert.Equal((10L, 0m, 250m, "2020-04-01"), ob[0]);
@@ -102,11 +113,21 @@ namespace InventoryPlus.Tests
             var before = CompanyDatabase.Query<string>(path, "select sql from sqlite_master order by name").ToList();
             CompanyDatabase.Log.Logs.Clear();
 
-            CompanyDatabase.Upgrade(path, 3, 4);
+            Assert.Throws<System.Data.SQLite.SQLiteException>(() => CompanyDatabase.Upgrade(path, 3, 4));
 
             Assert.NotEmpty(CompanyDatabase.Log.Logs);
             Assert.Equal(before, CompanyDatabase.Query<string>(path, "select sql from sqlite_master order by name"));
             Assert.Equal("1.9.0", Version(path));
+
+            path = CompanyDatabase.NewSchemaFile();
+            CompanyDatabase.Upgrade(path, 0, 1);
+            CompanyDatabase.Execute(path, "insert into Reports_Info (Id, name) values (27, 'Mine')");
+            CompanyDatabase.Log.Logs.Clear();
+
+            Assert.Throws<System.Data.SQLite.SQLiteException>(() => CompanyDatabase.Upgrade(path, 1, 2));
+
+            Assert.Contains("UNIQUE", CompanyDatabase.Log.Logs.Single());
+            Assert.Equal("2.5.10", Version(path));
         }
     }
 }

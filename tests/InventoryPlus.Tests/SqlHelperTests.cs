@@ -15,6 +15,17 @@ namespace InventoryPlus.Tests
     {
         static Heads Head(string path, long id) => CompanyDatabase.Query<Heads>(path, "select * from Heads where Head_Id=" + id).Single();
 
+        /// <summary>
+        /// Reads the settings again, as the caller does after the branches' defaults change.
+        /// </summary>
+        static void ReadSettings(string path)
+        {
+            using (var connection = new SQLiteConnection("Data Source=" + path))
+            {
+                ProviderExample.Program.FillGlobalProperty(connection, 1);
+            }
+        }
+
         [Fact]
         public void SqlTextsAreBuiltForTheBranchAndRunOnTheDatabase()
         {
@@ -139,6 +150,17 @@ namespace InventoryPlus.Tests
         }
 
         [Fact]
+        public void AverageValuesTheOpeningStockOfARangeFromMidYear()
+        {
+            var helper = ProviderData.Create(out _);
+            GlobalProperty.Instance.SystemParameter.Single(s => s.SystemParameterID == (int)SystemParameters.StockValuationType).Value = ((int)StockValuationType.Average).ToString();
+
+            var stock = helper.getStockValueByItem(helper.getItem(1), new DateTime(2020, 4, 15), GlobalProperty.Instance.FyearEnd).Single();
+
+            Assert.Equal((5m, 190m), (stock.qty_OB.Value, stock.amount_OB.Value));
+        }
+
+        [Fact]
         public void LedgerBalanceNetsAPartysDebitsAndCredits()
         {
             var helper = ProviderData.Create(out string path);
@@ -156,6 +178,19 @@ namespace InventoryPlus.Tests
             var balance = helper.getLedgerBalance(Head(path, 1));
 
             Assert.Equal((65m, 0m), (balance.debit.Value, balance.credit.Value));
+        }
+
+        [Fact]
+        public void LedgerBalanceOfTheCashHeadTakesItsBranchsJournalsAsStored()
+        {
+            var helper = ProviderData.Create(out string path);
+            CompanyDatabase.Execute(path, @"insert into defaults (Branch_Id, receiptno) values (2, 1);
+insert into cashbook (Branch_Id, date, Head_Id, particular, debit, credit, vrano, vratype) values (1, '2020-05-10', 1, 'Contra', 30, 0, 'J1', 'J'), (2, '2020-05-10', 1, 'Contra', 500, 0, 'J2', 'J')");
+            ReadSettings(path);
+
+            var balance = helper.getLedgerBalance(Head(path, 1));
+
+            Assert.Equal((35m, 0m), (balance.debit.Value, balance.credit.Value));
         }
 
         [Fact]
@@ -184,6 +219,28 @@ namespace InventoryPlus.Tests
         }
 
         [Fact]
+        public void LedgerTransactionsOfTheCashHeadFromMidYearTakeJournalsAsStored()
+        {
+            var helper = ProviderData.Create(out string path);
+            CompanyDatabase.Execute(path, "insert into cashbook (Branch_Id, date, Head_Id, particular, debit, credit, vrano, vratype) values (1, '2020-05-10', 1, 'Contra', 30, 0, 'J1', 'J')");
+
+            var lines = helper.getLedgerTransactions(Head(path, 1), new DateTime(2020, 6, 1), GlobalProperty.Instance.FyearEnd);
+
+            Assert.Equal(new decimal?[] { -30, 35 }, lines.Select(s => s.balance));
+        }
+
+        [Fact]
+        public void LedgerTransactionsFromMidYearOpenWithTheSpecialExtractOfAHeadWithNoOpeningRow()
+        {
+            var helper = ProviderData.Create(out string path);
+            CompanyDatabase.Execute(path, "delete from cashbook where Head_Id=3");
+
+            var lines = helper.getLedgerTransactions(Head(path, 3), new DateTime(2020, 6, 2), GlobalProperty.Instance.FyearEnd);
+
+            Assert.Equal(new decimal?[] { -165, -277 }, lines.Select(s => s.balance));
+        }
+
+        [Fact]
         public void SpecialLedgerOfTheSalesHeadCreditsEachBill()
         {
             var helper = ProviderData.Create(out string path);
@@ -196,16 +253,50 @@ namespace InventoryPlus.Tests
         }
 
         [Fact]
+        public void SpecialLedgersOfChargeAndRoundingHeadsCountEachBillOnce()
+        {
+            var helper = ProviderData.Create(out string path);
+            CompanyDatabase.Execute(path, @"insert into Heads (Head_Id, name, Group_Id, is_deleted) values (6, 'Charges', 15, 0), (7, 'Round Off', 16, 0);
+update defaults set addother_head=6, roundamt_head=7;
+insert into defaults (Branch_Id, receiptno, addother_head, roundamt_head) values (2, 1, 6, 7);
+update Sales_header set bank_other_amt=5, rounded_amt=0.4 where bill_no=1;");
+            ReadSettings(path);
+
+            Assert.Equal(new decimal?[] { 5 }, helper.getSpecialLedgerExtract(Head(path, 6), GlobalProperty.Instance.FyearStart, GlobalProperty.Instance.FyearEnd).Select(s => s.credit));
+            Assert.Equal(new decimal?[] { 0.4m }, helper.getSpecialLedgerExtract(Head(path, 7), GlobalProperty.Instance.FyearStart, GlobalProperty.Instance.FyearEnd).Select(s => s.credit));
+        }
+
+        [Fact]
         public void TaxReportListsTaxLinesWithTheAddressName()
         {
-            var helper = ProviderData.Create(out _);
+            var helper = ProviderData.Create(out string path);
+            CompanyDatabase.Execute(path, "update purchase_invoice set tax_included=1 where bill_no='P1'");
 
             var lines = helper.getTaxReports(GlobalProperty.Instance.FyearStart, GlobalProperty.Instance.FyearEnd);
 
             var purchase = lines.Single(s => s.type == "P");
             Assert.Equal(("P1", 5m, 20m, "Mills"), (purchase.bill_no, purchase.primary_tax_per, purchase.primary_tax_amt, purchase.party));
+            Assert.Equal((400m, 380m), (purchase.amount, purchase.tax_before_amount));
             Assert.Equal("Asha - Cash", lines.Single(s => s.type == "S" && s.bill_no == "2").party);
             Assert.Equal("Ravi", lines.Single(s => s.type == "S" && s.bill_no == "1").party);
+        }
+
+        [Fact]
+        public void SalesReportsKeepToTheBranchAndSumEachLinesDiscount()
+        {
+            var helper = ProviderData.Create(out string path);
+            CompanyDatabase.Execute(path, @"insert into Sales_header (Branch_Id, Head_Id, bill_no, bill_dt, type, net_amount) values (2, 1, 1, '2020-06-01', 'S', 50);
+insert into sales_invoice (Branch_Id, Item_Id, bill_no, bill_dt, Loc_Id, type, qty, rate, discount, totalAmount, uom, vat_per, vat_amt) values
+ (2, 1, 1, '2020-06-01', 1, 'S', 1, 50, 0, 50, 1, 0, 0), (1, 2, 2, '2020-06-02', 1, 'S', 1, 28, 2, 26, 1, 0, 0);
+update sales_invoice set discount=1 where Branch_Id=1 and bill_no=2 and qty=4;");
+            string from = "2020-04-01", to = "2021-03-31";
+
+            using (var connection = new SQLiteConnection("Data Source=" + path))
+            {
+                Assert.Equal(165, connection.Query(string.Format(helper.SQLGSTB2C, from, to, "")).Single(s => s.bill_no == "1").totalAmount);
+                var orders = connection.Query(string.Format(helper.AnalyseOrderReport, "")).ToDictionary(s => (long)s.OrderID);
+                Assert.Equal((3.0, 6.0), ((double)orders[1].Quantity, (double)orders[2].Discount));
+            }
         }
 
         [Fact]

@@ -240,25 +240,25 @@ namespace InvPlusDBProvider
                 query += @"--Sales ledger Add other bank amount
                             select sh.branch_id,date(bill_dt) as date,  round(sum(bank_other_amt),2) as credit, 0 as debit,
                             {0} as Head_Id, CAST(bill_no as text)  as vrano, type as vratype from  Sales_header sh, defaults where  sh.type='S'  
-                            and  bank_other_amt>0  and defaults.addother_head={0} and  date(bill_dt) between date('{1}') and  date('{2}') 
+                            and  bank_other_amt>0  and defaults.branch_id=sh.branch_id and defaults.addother_head={0} and  date(bill_dt) between date('{1}') and  date('{2}') 
                             and  sh.Branch_Id in (" + SelectedBranchId.ToString() +@") group by sh.branch_id, bill_no, type  union all ";
 
 
                 query += @" --Sales ledger Add delivery charges
                             select sh.branch_id,date(bill_dt) as date,  round(sum(delivery_charge),2) as credit, 0 as debit,  {0} as Head_Id, CAST(bill_no as text)  as vrano, type as vratype from  Sales_header sh, defaults where  sh.type='S'  
-                            and  delivery_charge>0  and defaults.addother_head={0} and  date(bill_dt) between date('{1}') and  date('{2}') 
+                            and  delivery_charge>0  and defaults.branch_id=sh.branch_id and defaults.addother_head={0} and  date(bill_dt) between date('{1}') and  date('{2}') 
                             and  sh.Branch_Id in (" + SelectedBranchId.ToString() +@") group by sh.branch_id, bill_no, type  union all ";
 
                 query += @"--Sales ledger deduct other bank amount
                             select sh.branch_id,date(bill_dt) as date, 0 as credit,  round(sum(bank_other_amt),2) as debit,  {0} as Head_Id, 
                             CAST(bill_no as text)  as vrano, type as vratype from  Sales_header sh, defaults where  sh.type='C' and bank_other_amt>0  and 
-                            defaults.addother_head={0} and date(bill_dt) between date('{1}') and  date('{2}') 
+                            defaults.branch_id=sh.branch_id and defaults.addother_head={0} and date(bill_dt) between date('{1}') and  date('{2}') 
                             and  sh.Branch_Id in (" + SelectedBranchId.ToString() +@") group by sh.branch_id, bill_no, type  union all ";
 
                 query += @"--Sales ledger deduct delivery charges
                             select sh.branch_id,date(bill_dt) as date, 0 as credit,  round(sum(delivery_charge),2) as debit,  {0} as Head_Id, 
                             CAST(bill_no as text)  as vrano, type as vratype from  Sales_header sh, defaults where  sh.type='C' and delivery_charge>0  and 
-                            defaults.addother_head={0} and date(bill_dt) between date('{1}') and  date('{2}') 
+                            defaults.branch_id=sh.branch_id and defaults.addother_head={0} and date(bill_dt) between date('{1}') and  date('{2}') 
                             and  sh.Branch_Id in (" + SelectedBranchId.ToString() +@")  group by sh.branch_id, bill_no, type  union all ";          
             }
 
@@ -270,20 +270,20 @@ namespace InvPlusDBProvider
                 // abs keeps both sides positive. For example, -0.40 debits 0.40.
                 query += @" --Sales ledger Rounded amount
                             select sh.branch_id,date(bill_dt) as date, 0 as credit,  round(sum(abs(rounded_amt))," + GlobalProperty.Instance.CompanySettings.Currency_No_Of_DecimalPlace.ToString() + @") as debit,  {0} as Head_Id, CAST(bill_no as text)  as vrano, type as vratype from  Sales_header sh, defaults where  sh.type='S'  
-                            and  rounded_amt<0 and defaults.roundamt_head={0} and date(bill_dt) between date('{1}') and  date('{2}')
+                            and  rounded_amt<0 and defaults.branch_id=sh.branch_id and defaults.roundamt_head={0} and date(bill_dt) between date('{1}') and  date('{2}')
                             and  sh.Branch_Id in (" + SelectedBranchId.ToString() +@") group by sh.branch_id, bill_no, type union all
                             select sh.branch_id,date(bill_dt) as date,  round(sum(abs(rounded_amt))," + GlobalProperty.Instance.CompanySettings.Currency_No_Of_DecimalPlace.ToString() + @") as credit, 0 as debit,  {0} as Head_Id, CAST(bill_no as text)  as vrano, type as vratype from  Sales_header sh, defaults where  sh.type='S'  
-                            and  rounded_amt>0 and defaults.roundamt_head={0} and date(bill_dt) between date('{1}') and  date('{2}')  
+                            and  rounded_amt>0 and defaults.branch_id=sh.branch_id and defaults.roundamt_head={0} and date(bill_dt) between date('{1}') and  date('{2}')  
                             and  sh.Branch_Id in (" + SelectedBranchId.ToString() +@") group by sh.branch_id, bill_no, type union all ";
 
                 // Returns flip the sides: negative rounding is credited and positive rounding is
                 // debited.
                 query += @" --Sales return ledger Rounded amount
                             select sh.branch_id,date(bill_dt) as date, round(sum(abs(rounded_amt))," + GlobalProperty.Instance.CompanySettings.Currency_No_Of_DecimalPlace.ToString() + @") as credit,  0 as debit,  {0} as Head_Id, CAST(bill_no as text)  as vrano, type as vratype from  Sales_header sh, defaults where  sh.type='C'  
-                            and rounded_amt<0 and defaults.roundamt_head={0} and date(bill_dt) between date('{1}') and  date('{2}') 
+                            and rounded_amt<0 and defaults.branch_id=sh.branch_id and defaults.roundamt_head={0} and date(bill_dt) between date('{1}') and  date('{2}') 
                             and  sh.Branch_Id in (" + SelectedBranchId.ToString() +@") group by sh.branch_id, bill_no, type union all
                             select sh.branch_id,date(bill_dt) as date,  0 as credit, round(sum(abs(rounded_amt))," + GlobalProperty.Instance.CompanySettings.Currency_No_Of_DecimalPlace.ToString() + @") as debit,  {0} as Head_Id, CAST(bill_no as text)  as vrano, type as vratype from  Sales_header sh, defaults where  sh.type='C'  
-                            and rounded_amt>0 and defaults.roundamt_head={0} and date(bill_dt) between date('{1}') and  date('{2}')  
+                            and rounded_amt>0 and defaults.branch_id=sh.branch_id and defaults.roundamt_head={0} and date(bill_dt) between date('{1}') and  date('{2}')  
                             and  sh.Branch_Id in (" + SelectedBranchId.ToString() +@") group by sh.branch_id, bill_no, type union all ";       
             }
 

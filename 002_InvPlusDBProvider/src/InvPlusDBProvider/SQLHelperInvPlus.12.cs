@@ -55,10 +55,11 @@ namespace InvPlusDBProvider
                         party = s.party,
                         party_GSTNo = s.party_GSTNo
                     }).ToList();
+            // Tax-inclusive lines have their taxes taken out of the amount.
             dbdata.Where(s=>s.is_tax_inclusive==1).ForEachParallel(s =>
                                                                 {
 
-                                                                    s.tax_before_amount = s.amount;
+                                                                    s.tax_before_amount = s.amount - s.primary_tax_amt - s.sec_tax_amt - s.intra_tax_amt - s.additional_tax_amt - s.additional_tax_qty_amt;
                                                                 });
 
             // Get all address

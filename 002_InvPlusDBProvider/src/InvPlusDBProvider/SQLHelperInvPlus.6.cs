@@ -20,8 +20,8 @@ namespace InvPlusDBProvider
         /// </summary>
         public List<Sales_Ledger> getBatchInSalesInvoice(Items selectedItem)
         {
-            // A null batch rate falls back to the item's selling rate for rate, while selling_rate
-            // keeps the batch value, so it becomes 0.
+            // A null batch rate falls back to the item's selling rate for both rate and
+            // selling_rate.
             return DbInstnace.DbConnection.Query(string.Format(SQL_GetBatchInSalesInvoice, selectedItem.Id)).Select(s => new Sales_Ledger()
             {
                 Id = selectedItem.Id,
@@ -30,7 +30,7 @@ namespace InvPlusDBProvider
                 rack_no = selectedItem.rack_no,
                 qty = System.Convert.ToDecimal(s.qty),
                 rate = System.Convert.ToDecimal(s.rate ?? selectedItem.selling_rate),
-                selling_rate = System.Convert.ToDecimal(s.rate),
+                selling_rate = System.Convert.ToDecimal(s.rate ?? selectedItem.selling_rate),
                 mrp = System.Convert.ToDecimal(s.mrp),
                 lc = System.Convert.ToDecimal(s.lc),
                 discount = System.Convert.ToDecimal(s.discount),

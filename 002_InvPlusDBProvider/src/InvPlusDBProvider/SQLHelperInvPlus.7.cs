@@ -86,7 +86,8 @@ namespace InvPlusDBProvider
                     if (fromDate.CompareTo(GlobalProperty.Instance.FyearStart) == 0)
                     {
                         ItemStockRpt.qty_OB = lstStockValueDB.Where(s => s.type == "O" && s.Unique_Batch_ID == Unique_Batch_ID && s.Transaction_Type == "CB" && s.uom == itmUom).Sum(s => s.qty ?? 0);
-                        ItemStockRpt.qty_OB_free = lstStockValueDB.Where(s => s.type == "O" && s.Unique_Batch_ID == Unique_Batch_ID && s.Transaction_Type == "CB" && s.uom == itmUom).Sum(s => s.qty_free ?? 0);
+                        if (GlobalProperty.Instance.DefaultSettings.enable_free_qty && GlobalProperty.Instance.DefaultSettings.free_qty_include_in_stock)
+                            ItemStockRpt.qty_OB_free = lstStockValueDB.Where(s => s.type == "O" && s.Unique_Batch_ID == Unique_Batch_ID && s.Transaction_Type == "CB" && s.uom == itmUom).Sum(s => s.qty_free ?? 0);
                     }
                     else
                     {

@@ -73,7 +73,9 @@ namespace InvPlusDBProvider
 
             if (valuationType == (int)StockValuationType.Average)
             {
-                result = result.Where(s => s.uom == uom && ((s.type == "O" && s.Transaction_Type == "CB") || s.type == "P" || s.type == "C" || s.type == "IN")).ToList();
+                // For an opening balance the opening rows of type O are kept too, so that the
+                // OB-only filter below still has them when there is no full extract.
+                result = result.Where(s => s.uom == uom && ((s.type == "O" && (s.Transaction_Type == "CB" || TransactionType == "OB")) || s.type == "P" || s.type == "C" || s.type == "IN")).ToList();
 
                 if (TransactionType == "OB" && fullExtract)
                     result = result.Where(s => s.type == "O" && s.Transaction_Type == "CB").ToList();
@@ -131,7 +133,8 @@ namespace InvPlusDBProvider
             if (head.Group_Id == GlobalProperty.Instance.CashAccount)
             {
                 // Cash accounts take their transactions other than J from the trader queries. J
-                // vouchers are read from cashbook instead, so they are not counted twice.
+                // vouchers are read from cashbook instead, so they are not counted twice; their
+                // columns follow the first select's order, credit then debit.
                 stringBuilder.AppendLine(" select ifnull(sum(credit),0) as credit, ifnull(sum(debit),0) as debit from ( " +
                    "select  ifnull(sum(credit),0) as credit, ifnull(sum(debit),0) as debit from ("); 
                 stringBuilder.AppendLine(string.Format(SQLTraderTransactionOB, (object)head.Head_Id, (object)condition));
@@ -140,7 +143,7 @@ namespace InvPlusDBProvider
                     (object)head.Head_Id, (object)Extensions.ConvertToDbStringDateOnly(GlobalProperty.Instance.FyearStart), (object)Extensions.ConvertToDbStringDateOnly(GlobalProperty.Instance.FyearEnd), (object)" and Head_Id=-1 ", (object)condition) + ") where vratype != 'J'");
 
                 stringBuilder.AppendLine("   union all ");
-                stringBuilder.AppendLine(string.Format("select sum(debit) as debit,sum(credit) as credit from cashbook where Head_Id={0} and vratype='J' and date(date) between date('{1}') and  date('{2}') ", head.Head_Id, Extensions.ConvertToDbStringDateOnly(GlobalProperty.Instance.FyearStart), Extensions.ConvertToDbStringDateOnly(GlobalProperty.Instance.FyearEnd), condition));
+                stringBuilder.AppendLine(string.Format("select sum(credit) as credit,sum(debit) as debit from cashbook where Head_Id={0} and vratype='J' and date(date) between date('{1}') and  date('{2}') {3}", head.Head_Id, Extensions.ConvertToDbStringDateOnly(GlobalProperty.Instance.FyearStart), Extensions.ConvertToDbStringDateOnly(GlobalProperty.Instance.FyearEnd), condition));
                 stringBuilder.AppendLine("  ) ");
 
             }

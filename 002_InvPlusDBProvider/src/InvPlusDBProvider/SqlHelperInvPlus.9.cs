@@ -109,10 +109,10 @@ namespace InvPlusDBProvider
                 }
                 else
                 {
-                    // Cash-book rows of type 'J' are read with debit and credit swapped; the other
-                    // types are kept as stored. The Replace only has an effect when
+                    // Cash-book rows of type 'J' are read as stored, like the other types and like
+                    // the rows listed for the period. The Replace only has an effect when
                     // SQLTraderTransaction contains this exact text, spacing included.
-                    string cashSql = SQLTraderTransaction.Replace("select branch_id, date, particular, credit, debit, Head_Id, vrano, vratype from cashbook where Head_Id={0} and vratype!='OB' and date(date) between date('{1}') and  date('{2}') {4}", "select branch_id, date, particular, credit, debit, Head_Id, vrano, vratype from cashbook where vratype!='J' and vratype!='OB' and  Head_Id={0}  and date(date) between date('{1}') and  date('{2}') {4} union select branch_id, date, particular, debit as credit, credit as debit, Head_Id, vrano, vratype from cashbook where  vratype='J' and Head_Id={0}  and vratype!='OB' and date(date) between date('{1}') and  date('{2}') {4}");
+                    string cashSql = SQLTraderTransaction.Replace("select branch_id, date, particular, credit, debit, Head_Id, vrano, vratype from cashbook where Head_Id={0} and vratype!='OB' and date(date) between date('{1}') and  date('{2}') {4}", "select branch_id, date, particular, credit, debit, Head_Id, vrano, vratype from cashbook where vratype!='J' and vratype!='OB' and  Head_Id={0}  and date(date) between date('{1}') and  date('{2}') {4} union select branch_id, date, particular, credit, debit, Head_Id, vrano, vratype from cashbook where  vratype='J' and Head_Id={0}  and vratype!='OB' and date(date) between date('{1}') and  date('{2}') {4}");
                     sbsqlTrans.AppendLine(string.Format(cashSql, head.Head_Id, GlobalProperty.Instance.FyearStart.ConvertToDbStringDateOnly(),
                         fromDate.Date.AddDays(-1).ConvertToDbStringDateOnly(), " and Head_Id=-1 ", filter));
                 }
@@ -175,12 +175,13 @@ namespace InvPlusDBProvider
                     if (retvalSec != null && retvalSec.Count > 0)
                     {
                         // An 'OB' row from the special extract is folded into the opening entry
-                        // instead of being listed, so the report shows one opening line.
+                        // instead of being listed, so the report shows one opening line. A side
+                        // with nothing to sum is null and counts as 0.
                         var obVAlues = retvalSec.Where(s => s.vratype == "OB").FirstOrDefault();
                         if (obVAlues != null)
                         {
-                            results[0].credit = results[0].credit + obVAlues.credit;
-                            results[0].debit = results[0].debit + obVAlues.debit;
+                            results[0].credit = (results[0].credit ?? 0) + (obVAlues.credit ?? 0);
+                            results[0].debit = (results[0].debit ?? 0) + (obVAlues.debit ?? 0);
                             retvalSec.Remove(obVAlues);
                         }
                         results.AddRange(retvalSec);

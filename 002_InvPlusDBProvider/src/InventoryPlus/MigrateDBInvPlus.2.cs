@@ -56,9 +56,9 @@ namespace InventoryPlus
                             // moves up by 100001 so the new 'Primary' row can take 100001 without
                             // clashing. Subtracting 100000 then puts Primary at 1 and each old
                             // group at its old id plus 1. For example, old id 5 goes to 100006 and
-                            // then to 6. Parents are set to null first because the "under"
-                            // references would point at the old ids.
-                            cnn.Execute(@"update Item_groups set under=null, id=id+100001;
+                            // then to 6. Parents move up by 1 in the first statement, so each
+                            // "under" still points at its parent's new id.
+                            cnn.Execute(@"update Item_groups set under=under+1, id=id+100001;
                                                             INSERT INTO Item_groups(Id, group_name,
                                                                                         classification,
                                                                                         under,
@@ -527,12 +527,10 @@ namespace InventoryPlus
                                                     name        VARCHAR (100),
                                                     is_deleted BOOLEAN); ");
                         }
-                    // enable_free_sales is never added by this method. This block runs on every
-                    // call, and its first ALTER fails once enable_free_qty exists, which rolls
-                    // back the whole upgrade.
+                    // enable_free_qty, the block's first column, marks this block.
                     Columnchek = cnn.Query("PRAGMA table_info(defaults)");
                     if (Columnchek != null)
-                        if (Columnchek.Where(s => s.name == "enable_free_sales").Count() == 0)
+                        if (Columnchek.Where(s => s.name == "enable_free_qty").Count() == 0)
                         {
                             cnn.Execute(@"alter TABLE defaults ADD enable_free_qty BOOLEAN");
                             // Stock_register must already exist here, so this block depends on the
@@ -557,11 +555,11 @@ namespace InventoryPlus
                                                 ToDate         DATETIME );");
                         }
 
-                    // alt_amount_received is never added by this method, so this block is entered
-                    // on every call. It also needs RegisterationInfo from the block above.
+                    // alt_net_amount on Sales_header marks this block. It also needs
+                    // RegisterationInfo from the block above.
                     Columnchek = cnn.Query("PRAGMA table_info(Sales_header)");
                     if (Columnchek != null)
-                        if (Columnchek.Where(s => s.name == "alt_amount_received").Count() == 0)
+                        if (Columnchek.Where(s => s.name == "alt_net_amount").Count() == 0)
                         {
                             cnn.Execute(@"alter TABLE Sales_invoice ADD fld1 VARCHAR(30)");
                             cnn.Execute(@"alter TABLE Sales_invoice ADD fld2 VARCHAR(30)");
@@ -633,15 +631,15 @@ namespace InventoryPlus
                 }
                 catch (Exception ex)
                 {
-                    // The error is logged and not rethrown, so the caller cannot tell that the
-                    // upgrade failed.
+                    // The error is logged and rethrown, so the caller knows the upgrade failed.
                     this._logger.Error(ex);
                     transaction.Rollback();
+                    throw;
                 }
                 }
             }
             // VACUUM runs after the connection is disposed, because it cannot run inside an open
-            // transaction. It runs even when the upgrade was rolled back.
+            // transaction. It runs only when the upgrade committed.
             DbInstnace.VACUUMdb();
         }
 

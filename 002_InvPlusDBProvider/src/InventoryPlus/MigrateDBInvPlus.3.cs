@@ -33,9 +33,8 @@ namespace InventoryPlus
                 // changes.
                 using (var tr = cn.BeginTransaction())
                 {
-                    // Any exception from any statement is caught below, rolled back and logged by
-                    // message only. It is not rethrown, so the caller cannot tell success from
-                    // failure by an exception.
+                    // Any exception from any statement is caught below, rolled back, logged and
+                    // rethrown, so the caller can tell success from failure.
                     try
                     {
                        //check if exist or not
@@ -567,12 +566,13 @@ namespace InventoryPlus
                         // On failure nothing from any block is kept and the stored version stays
                         // as it was. The backup taken at the start remains on disk.
                         tr.Rollback();
-                        _logger.Error(ex.Message);
+                        _logger.Error(ex);
+                        throw;
                     }
                 }
             }
-            // Compaction runs on a separate call after the connection is disposed, and it runs
-            // whether the upgrade committed or rolled back.
+            // Compaction runs on a separate call after the connection is disposed, once the
+            // upgrade has committed.
             DbInstnace.VACUUMdb();
         }
     }

@@ -312,16 +312,17 @@ namespace InventoryPlus
                     }
                     catch (Exception ex)
                     {
-                        // The exception is logged and swallowed, so the caller sees no failure.
-                        // The backup taken before the transaction and the vacuum below both still
-                        // happen.
+                        // The exception is logged and rethrown, so the caller sees the failure.
+                        // The backup taken before the transaction stays; the vacuum below is
+                        // skipped.
                         _logger.Error(ex);
                         trans.Rollback();
+                        throw;
                     }
                 }
             }
             // VACUUM cannot run inside a transaction. It runs once the connection is disposed,
-            // whether the upgrade committed or rolled back.
+            // after the upgrade committed.
             DbInstnace.VACUUMdb();
         }
     }

@@ -8,6 +8,7 @@ using NLog;
 using System;
 using System.Collections.Generic;
 using System.Data.SQLite;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 
@@ -19,7 +20,7 @@ namespace InventoryPlus
         /// Upgrades the file to this version in three steps, each run only while its marker column
         /// is missing, so the method can run again on a file that has already moved past some
         /// steps. All steps share one transaction; if any statement throws, the whole transaction
-        /// is rolled back and the version stays unchanged.
+        /// is rolled back, the version stays unchanged and the exception reaches the caller.
         /// </summary>
         public void updateToVer2000(string ver)
         {
@@ -101,7 +102,7 @@ namespace InventoryPlus
                                             var sbob = new StringBuilder();
                                             // Missing audit fields fall back to user 1 and the
                                             // current time, so the row always has values for them.
-                                            sbob.AppendLine(" insert into cashbook (Branch_Id,date, Head_Id, debit, credit,  vrano, vratype,createdOn,createdBy, modifiedBy, modifiedOn) values (1, date('" + period.Period.Date.ConvertToDbStringDateOnly() + "'), " + h.Head_Id.ToString() + ", " + ob.debit.GetValueOrDefault(0).ToString() + "," + ob.credit.GetValueOrDefault(0).ToString() + ", '" + ob.vrano + "', '" + ob.vratype + "', datetime('" + (h.createdOn ?? DateTime.Now).ConvertToDbString() + "'), " + (h.createdBy ?? 1).ToString() + ", " + (h.modifiedBy ?? 1).ToString() + ", datetime('" + (h.modifiedOn ?? DateTime.Now).ConvertToDbString() + "') );");
+                                            sbob.AppendLine(" insert into cashbook (Branch_Id,date, Head_Id, debit, credit,  vrano, vratype,createdOn,createdBy, modifiedBy, modifiedOn) values (1, date('" + period.Period.Date.ConvertToDbStringDateOnly() + "'), " + h.Head_Id.ToString() + ", " + ob.debit.GetValueOrDefault(0).ToString(CultureInfo.InvariantCulture) + "," + ob.credit.GetValueOrDefault(0).ToString(CultureInfo.InvariantCulture) + ", '" + ob.vrano + "', '" + ob.vratype + "', datetime('" + (h.createdOn ?? DateTime.Now).ConvertToDbString() + "'), " + (h.createdBy ?? 1).ToString() + ", " + (h.modifiedBy ?? 1).ToString() + ", datetime('" + (h.modifiedOn ?? DateTime.Now).ConvertToDbString() + "') );");
                                             cn.Execute(sbob.ToString());
                                         }
                                         catch (Exception ex)
@@ -201,11 +202,12 @@ namespace InventoryPlus
                     {
                         _logger.Error(ex);
                         tran.Rollback();
+                        throw;
                     }
                 }
             }
-            // The file is compacted after the connection is disposed, whether the upgrade
-            // committed or rolled back.
+            // The file is compacted after the connection is disposed, once the upgrade has
+            // committed.
             DbInstnace.VACUUMdb();
         }
 

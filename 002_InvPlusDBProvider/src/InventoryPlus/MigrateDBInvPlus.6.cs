@@ -822,17 +822,18 @@ namespace InventoryPlus {
 
 
                     } catch (Exception er) {
-                        // A failure is logged and rolled back but not rethrown. The caller gets no
-                        // signal, and the version stays at its old value. The next start will then
-                        // see the old version and run this step again.
+                        // A failure is logged, rolled back and rethrown to the caller, and the
+                        // version stays at its old value. The next start will then see the old
+                        // version and run this step again.
                         _logger.Error(er);
                         transaction.Rollback();
+                        throw;
                     }
                 }
             }
 
             // VACUUM cannot run inside an open transaction, so it is called only after the
-            // connection above is disposed. It runs whether the upgrade committed or rolled back.
+            // connection above is disposed. It runs only when the upgrade committed.
             DbInstnace.VACUUMdb();
         }
     }

@@ -41,12 +41,20 @@ insert into Invoice_payment (Branch_Id, party_id, Purchase_bill_no, bill_dt, bil
  (1, 11, 'P1', '2020-05-01', 'P', -420, '', 15);
 insert into Sales_Address (Branch_Id, bill_no, bill_dt, type, Name) values (1, 2, '2020-06-02', 'S', 'Asha');");
             var dbHelper = new DBHelperInvPlus() { DBCompanyNamePath = path };
+            ReadSettings(dbHelper);
+            return new SQLHelperInvPlus(dbHelper, 1);
+        }
+
+        /// <summary>
+        /// Fills the settings as the caller does, and again after the branches' defaults change.
+        /// </summary>
+        public static void ReadSettings(DBHelperInvPlus dbHelper)
+        {
             using (var connection = new SQLiteConnection(dbHelper.ConnectionString))
             {
                 ProviderExample.Program.FillGlobalProperty(connection, 1);
             }
             GlobalProperty.Instance.LoginDate = new System.DateTime(2020, 6, 11);
-            return new SQLHelperInvPlus(dbHelper, 1);
         }
     }
 }

@@ -15,17 +15,6 @@ namespace InventoryPlus.Tests
     {
         static Heads Head(string path, long id) => CompanyDatabase.Query<Heads>(path, "select * from Heads where Head_Id=" + id).Single();
 
-        /// <summary>
-        /// Reads the settings again, as the caller does after the branches' defaults change.
-        /// </summary>
-        static void ReadSettings(string path)
-        {
-            using (var connection = new SQLiteConnection("Data Source=" + path))
-            {
-                ProviderExample.Program.FillGlobalProperty(connection, 1);
-            }
-        }
-
         [Fact]
         public void SqlTextsAreBuiltForTheBranchAndRunOnTheDatabase()
         {
@@ -186,7 +175,7 @@ namespace InventoryPlus.Tests
             var helper = ProviderData.Create(out string path);
             CompanyDatabase.Execute(path, @"insert into defaults (Branch_Id, receiptno) values (2, 1);
 insert into cashbook (Branch_Id, date, Head_Id, particular, debit, credit, vrano, vratype) values (1, '2020-05-10', 1, 'Contra', 30, 0, 'J1', 'J'), (2, '2020-05-10', 1, 'Contra', 500, 0, 'J2', 'J')");
-            ReadSettings(path);
+            ProviderData.ReadSettings(new DBHelperInvPlus() { DBCompanyNamePath = path });
 
             var balance = helper.getLedgerBalance(Head(path, 1));
 
@@ -260,7 +249,7 @@ insert into cashbook (Branch_Id, date, Head_Id, particular, debit, credit, vrano
 update defaults set addother_head=6, roundamt_head=7;
 insert into defaults (Branch_Id, receiptno, addother_head, roundamt_head) values (2, 1, 6, 7);
 update Sales_header set bank_other_amt=5, rounded_amt=0.4 where bill_no=1;");
-            ReadSettings(path);
+            ProviderData.ReadSettings(new DBHelperInvPlus() { DBCompanyNamePath = path });
 
             Assert.Equal(new decimal?[] { 5 }, helper.getSpecialLedgerExtract(Head(path, 6), GlobalProperty.Instance.FyearStart, GlobalProperty.Instance.FyearEnd).Select(s => s.credit));
             Assert.Equal(new decimal?[] { 0.4m }, helper.getSpecialLedgerExtract(Head(path, 7), GlobalProperty.Instance.FyearStart, GlobalProperty.Instance.FyearEnd).Select(s => s.credit));

@@ -9,7 +9,7 @@ namespace InventoryPlusPlugIn
     /// Carries the plugin's event payload to the host; pluginType says which extension point raised
     /// it and param holds data whose type depends on that point.
     /// </summary>
-    public class PluginEventArgs : System.EventArgs
+    public class PluginEventArgs : EventArgs
     {
         public PluginType pluginType { get; set; }
         public object param { get; set; }
@@ -73,7 +73,9 @@ namespace InventoryPlusPlugIn
 
     /// <summary>
     /// A plugin lists every point it works at in Extention, so one plugin may appear at several
-    /// points.
+    /// points. Each PluginType value is set explicitly, so the numbers stay fixed if members are
+    /// reordered or added; changing a value changes what any stored or exchanged number refers
+    /// to.
     /// </summary>
     public enum PluginType
     {
@@ -86,11 +88,6 @@ namespace InventoryPlusPlugIn
         PoleDisplayPlugin = 6,
         Retailer = 7,
         SalesExportForPurchaseImport = 8,
-        /// <summary>
-        /// Each PluginType value is set explicitly, so the numbers stay fixed if members are
-        /// reordered or added; changing a value changes what any stored or exchanged number refers
-        /// to.
-        /// </summary>
         SalesExport = 9, //แปลงรายการ SALES  เป็น Comma Delimiter
         MainOthers = 10,
         RestaurantBooking = 11,

@@ -77,8 +77,7 @@ namespace RestaurantOrdering
             Name = "Restaurant";
             try
             {
-                System.Configuration.Configuration systemConfig = null;
-                systemConfig = ConfigurationManager.OpenExeConfiguration(this.GetType().Assembly.Location);
+                System.Configuration.Configuration systemConfig = ConfigurationManager.OpenExeConfiguration(this.GetType().Assembly.Location);
                 param = new System.Dynamic.ExpandoObject();
 
                 param.Port = GetAppSetting(systemConfig, "Port");
@@ -140,7 +139,7 @@ namespace RestaurantOrdering
                 {
                     Name = "BindingName",
                     MaxBufferSize = Int32.MaxValue,
-                    MaxReceivedMessageSize = 2147483647
+                    MaxReceivedMessageSize = Int32.MaxValue
                 };
 
                 // Create the ServiceHost.  

@@ -1,5 +1,4 @@
 using Business.Data;
-using RestaurantOrdering;
 using RestaurantOrderingService.Data;
 using System.Collections.Generic;
 using System.ServiceModel;

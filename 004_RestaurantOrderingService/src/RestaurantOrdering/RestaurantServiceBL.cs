@@ -93,10 +93,10 @@ namespace RestaurantOrdering
         /// </summary>
         public bool ValidateLogin(string userName, string password, out long id)
         {
-            var itm = DBHelper.Instance.DbConnection.Query<Users>("select * from Users where is_deleted=0 and Username=@userName and Password=@password", new { userName, password }).FirstOrDefault();
-            if (itm != null)
+            var user = DBHelper.Instance.DbConnection.Query<Users>("select * from Users where is_deleted=0 and Username=@userName and Password=@password", new { userName, password }).FirstOrDefault();
+            if (user != null)
             {
-                id = itm.Id;
+                id = user.Id;
                 return true;
             }
             else
@@ -183,7 +183,7 @@ namespace RestaurantOrdering
                         parameters.Add("splFld2_" + index, itm.splFld2);
                         index++;
                     }
-                    var res = dbcon.Query(strQry.ToString(), parameters);
+                    dbcon.Query(strQry.ToString(), parameters);
                 }
                 catch (Exception)
                 {

@@ -39,7 +39,7 @@ namespace RestaurantOrderingService.View
         /// Backs the Status property only; the combo boxes bind to the view model's
         /// KitchenProcessing instead.
         /// </summary>
-        private List<ChoiceList> _KitchenProcessing;
+        private List<ChoiceList> _Status;
         /// <summary>
         /// Runs on the UI thread, so ticks can touch the grids directly without marshalling.
         /// </summary>
@@ -81,10 +81,10 @@ namespace RestaurantOrderingService.View
 
         public List<ChoiceList> Status
         {
-            get { return _KitchenProcessing; }
+            get { return _Status; }
             set
             {
-                _KitchenProcessing = value;
+                _Status = value;
             }
         }
 
@@ -92,11 +92,11 @@ namespace RestaurantOrderingService.View
         {
             // One entry per OrderStatus value, e.g. In_Progress gives Id 1, Code "1" and its
             // localized description.
-            List<ChoiceList> _Category = (from OrderStatus _OrderStatus in Enum.GetValues(typeof(OrderStatus))
-                                          select new ChoiceList() { Id = (Int32)_OrderStatus, Code = ((Int32)_OrderStatus).ToString(), DisplayName = _OrderStatus.GetDescription() }).ToList();
+            List<ChoiceList> statuses = (from OrderStatus status in Enum.GetValues(typeof(OrderStatus))
+                                         select new ChoiceList() { Id = (Int32)status, Code = ((Int32)status).ToString(), DisplayName = status.GetDescription() }).ToList();
             // A leading blank entry with Code "" lets the combo show no status.
-            _Category.Insert(0, new ChoiceList() { Code = "", DisplayName = "" });
-            Vm.KitchenProcessing = _Category;
+            statuses.Insert(0, new ChoiceList() { Code = "", DisplayName = "" });
+            Vm.KitchenProcessing = statuses;
         }
 
         void timer_Tick(object sender, EventArgs e)
@@ -110,8 +110,8 @@ namespace RestaurantOrderingService.View
         /// </summary>
         private void Button_Click(object sender, RoutedEventArgs e)
         {
-            var item= (sender as Button);
-            if ((sender as Button).Tag.ToString() == "tables")
+            var button = sender as Button;
+            if (button.Tag.ToString() == "tables")
             {
                 // The timer is stopped around the manual reload so a tick cannot fire a second
                 // load in between, and restarting it gives a full minute before the next automatic
@@ -125,7 +125,7 @@ namespace RestaurantOrderingService.View
             }
             // Visibility is switched before the reload because LoadAllOrderedReceipes picks what
             // to load from grdTables.Visibility.
-            if (item.Tag.ToString() == "receipes")
+            if (button.Tag.ToString() == "receipes")
             {
                 pnlStatus.Visibility = Visibility.Visible;
                 timer.Stop();
@@ -135,28 +135,28 @@ namespace RestaurantOrderingService.View
                 LoadAllOrderedReceipes();
                 timer.Start();
             }
-            if (item.Tag.ToString() == "refresh")
+            if (button.Tag.ToString() == "refresh")
             {
                 pnlStatus.Visibility = Visibility.Hidden;
                 RefreshClicked();
             }
 
-            if (item.Tag.ToString() == "selectTableMore")
+            if (button.Tag.ToString() == "selectTableMore")
             {
                 TableMoreSelected();
             }
 
-            if (item.Tag.ToString() == "applyStatus")
+            if (button.Tag.ToString() == "applyStatus")
             {
                 ApplyStatus();
             }
 
-            if (item.Tag.ToString() == "cardView")
+            if (button.Tag.ToString() == "cardView")
             {
                 applyCardView();
             }
 
-            if (item.Tag.ToString() == "tableView")
+            if (button.Tag.ToString() == "tableView")
             {
                 applyTableView();
             }
@@ -189,16 +189,16 @@ namespace RestaurantOrderingService.View
             }
             // With no choice made, an empty code is sent, which the blank first entry also
             // produces.
-            string Status = "";
+            string statusCode = "";
             if (cmbStatus.EditValue!=null)
             {
-                Status =cmbStatus.EditValue.ToString();
+                statusCode =cmbStatus.EditValue.ToString();
             }
             List<ListOfAllOrderedProducts> selectedProducts = new List<ListOfAllOrderedProducts>();
             for (int index = 0; index < grdProducts.VisibleRowCount; index++)
             {
                 ListOfAllOrderedProducts product = grdProducts.GetRow(grdProducts.GetRowHandleByVisibleIndex(index)) as ListOfAllOrderedProducts;
-                product.splFld2 = Status;
+                product.splFld2 = statusCode;
                 selectedProducts.Add(product);
             }
             if (selectedProducts!=null && selectedProducts.Count > 0)
@@ -257,9 +257,9 @@ namespace RestaurantOrderingService.View
             }
             else
             {
-                // An empty bill number is passed so the call covers all bills.
-                string billNo = "";
-                Vm.BookedOrdersDetails = RestaurantServiceBL.Instance.GetAllOrderedItems(billNo);
+                // An empty condition is passed so the call covers all bills.
+                string condition = "";
+                Vm.BookedOrdersDetails = RestaurantServiceBL.Instance.GetAllOrderedItems(condition);
                 if (Vm.BookedOrdersDetails != null)
                 {
 
@@ -267,19 +267,19 @@ namespace RestaurantOrderingService.View
                     {
                         // Names, photo and category are copied from the cached product list; items
                         // with no match keep whatever the service returned.
-                        var item = Vm.objProducts.Where(s => s.Id == itm.Item_Id).FirstOrDefault();
-                        if (item != null)
+                        var product = Vm.objProducts.Where(s => s.Id == itm.Item_Id).FirstOrDefault();
+                        if (product != null)
                         {
-                            itm.itemName = item.name;
+                            itm.itemName = product.name;
                             // Falls back to the product name when the alias is blank so the Item
                             // column is never empty for a known product.
-                            if (!string.IsNullOrWhiteSpace(item.alias))
-                                itm.AliasName = item.alias;
+                            if (!string.IsNullOrWhiteSpace(product.alias))
+                                itm.AliasName = product.alias;
                             else
-                                itm.AliasName = item.name;
+                                itm.AliasName = product.name;
 
-                            itm.photo = item.photo;
-                            itm.category_Id = item.category_Id;
+                            itm.photo = product.photo;
+                            itm.category_Id = product.category_Id;
 
                         }
                     }

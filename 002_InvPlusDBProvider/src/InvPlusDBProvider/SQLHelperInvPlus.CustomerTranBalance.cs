@@ -19,7 +19,7 @@ namespace InvPlusDBProvider
                    objParty.Head_Id, type, additionalWhareClause))
         .Select(delegate(dynamic s)
         {
-          var result = new Invoice_BillWise_payment
+          return new Invoice_BillWise_payment
           {
             party_id = objParty.Head_Id,
             bill_no = s.bill_no,
@@ -30,7 +30,6 @@ namespace InvPlusDBProvider
             amount = Convert.ToDecimal(s.amount),
             credit_period = Convert.ToInt16(s.credit_period)
           };
-          return result;
         }).ToList();
       if (type.Contains("'S'"))
       {

@@ -13,8 +13,7 @@ namespace InvPlusDBProvider
         public Int64? getItemByBatchNo(string batchNo)
         {
             var data = DbInstnace.DbConnection.Query<Int64?>(string.Format(SQL_GetBarcodeByBatchNo, batchNo?.Replace("'", "''")));
-            Int64? s = data.FirstOrDefault();
-            return s.HasValue ? s.Value : (Int64?)null;
+            return data.FirstOrDefault();
         }
         #endregion
 
@@ -24,15 +23,7 @@ namespace InvPlusDBProvider
         public object getItemByBatchNoCustomFields(Int64 Item_Id, string batchNo)
         {
             var data = DbInstnace.DbConnection.Query<object>(string.Format(getItemByBatchNoCustomField ,Item_Id,batchNo?.Replace("'", "''")));
-            object s = data.FirstOrDefault();
-            if (s != null)
-            {
-                return s;
-            }
-            else
-            {
-                return null;
-            }
+            return data.FirstOrDefault();
         }
         #endregion
 

@@ -3,7 +3,6 @@ using System.Data.SQLite;
 using System;
 using System.Threading.Tasks;
 using System.Linq;
-using System.Reflection;
 using Business.Data.Common;
 
 using IDBProvider;
@@ -18,9 +17,7 @@ namespace InvPlusDBProvider
 {
     public partial class SQLHelperInvPlus : ISqlHelper
     {
-        private static NLog.Logger _logger = NLog.LogManager.GetCurrentClassLogger(MethodBase.GetCurrentMethod().DeclaringType);
-
-        static string _IncludeFreeQty = "";
+        private static NLog.Logger _logger = NLog.LogManager.GetCurrentClassLogger();
 
         public IEnumerable<Business.Data.Items> GetItemByIds(IEnumerable<Int64> Id)
         {
@@ -30,8 +27,8 @@ namespace InvPlusDBProvider
 
 
             IEnumerable<Business.Data.Items> items = new List<Business.Data.Items>();
-            List<Business.Data.Item_rates> objRate = new List<Item_rates>();
-            List<Business.Data.Item_uom> objuom = new List<Item_uom>();
+            List<Business.Data.Item_rates> rates = new List<Item_rates>();
+            List<Business.Data.Item_uom> uoms = new List<Item_uom>();
 
 
             // The ids are joined into the text, so an empty Id list gives "in ()". Each item's
@@ -40,14 +37,13 @@ namespace InvPlusDBProvider
                         @"select *, rowid as Id from Item_rates where item_Id in (" + ids + "); " +
                         @"select *,'=' as Sign, rowid as Id from Item_uom where item_Id in (" + ids + ");";
 
-            var multi = DbInstnace.DbConnection.QueryMultiple(query);
-            using (multi)
+            using (var multi = DbInstnace.DbConnection.QueryMultiple(query))
             {
                 // the results have to be read in the same order as 
                 // they appear in the SQL.
                 items = multi.Read<Business.Data.Items>().ToList();
-                objRate = multi.Read<Business.Data.Item_rates>().ToList();
-                objuom = multi.Read<Business.Data.Item_uom>().ToList();
+                rates = multi.Read<Business.Data.Item_rates>().ToList();
+                uoms = multi.Read<Business.Data.Item_uom>().ToList();
             }
 
             // Each iteration writes only to its own item, while the shared rate and unit lists are
@@ -55,8 +51,8 @@ namespace InvPlusDBProvider
             Parallel.ForEach(items, itm =>
             {
 
-                itm.itemRates = objRate.Where(s => s.item_Id == itm.Id).ToList();
-                itm.itemUom = objuom.Where(s => s.item_Id == itm.Id).ToList();
+                itm.itemRates = rates.Where(s => s.item_Id == itm.Id).ToList();
+                itm.itemUom = uoms.Where(s => s.item_Id == itm.Id).ToList();
 
                 // Items whose group is not found, or which have no group, get stock type 0.
                 itm.stock_type = Business.Data.Common.GlobalProperty.Instance.ItemsGroups.Where(s => s.Id == itm.group_Id.GetValueOrDefault(0)).Select(s => s.stock_type).DefaultIfEmpty(0).FirstOrDefault();
@@ -64,7 +60,7 @@ namespace InvPlusDBProvider
             });
 
             _logger.Debug("Completed GetItemByIds");
-            return (items);
+            return items;
         }
 
 
@@ -73,15 +69,14 @@ namespace InvPlusDBProvider
 
             // When the item has no rate for the requested price list, the rate from price list 1
             // is read from the database. The result can still be null if that is missing too.
-            Business.Data.Item_rates ir = itm.itemRates.Where(s => s.item_Id == itm.Id && s.price_Id == priceId).FirstOrDefault();
-            if (ir == null)
+            Business.Data.Item_rates itemRate = itm.itemRates.Where(s => s.item_Id == itm.Id && s.price_Id == priceId).FirstOrDefault();
+            if (itemRate == null)
             {
                 long defaultPriceId = 1;
-                IEnumerable<Item_rates> rate = Dapper.SqlMapper.Query<Business.Data.Item_rates>(DbInstnace.DbConnection, "select * from Item_rates where item_Id=" + itm.Id.ToString() + " and price_Id=" + defaultPriceId.ToString());
-                ir = rate.FirstOrDefault();
+                itemRate = DbInstnace.DbConnection.Query<Business.Data.Item_rates>("select * from Item_rates where item_Id=" + itm.Id.ToString() + " and price_Id=" + defaultPriceId.ToString()).FirstOrDefault();
 
             }
-            return ir;
+            return itemRate;
 
         }
 
@@ -89,7 +84,7 @@ namespace InvPlusDBProvider
         {
             int fyMovingCount = -1;
             // The default of -1 checks the previous financial year.
-            if (MoveToNextFy == true) fyMovingCount = 1;
+            if (MoveToNextFy) fyMovingCount = 1;
 
 
             DBHelperInvPlus dbHelper = new DBHelperInvPlus();
@@ -98,11 +93,11 @@ namespace InvPlusDBProvider
             using (var db = new SQLiteConnection(dbHelper.ConnectionString))
             {
                 db.Open();
-                Business.Data.company cps = Dapper.SqlMapper.Query<Business.Data.company>(db, "select Period from company limit 1").FirstOrDefault();
+                Business.Data.company companyRow = db.Query<Business.Data.company>("select Period from company limit 1").FirstOrDefault();
                 // Moving to the next year compares against the current period plus one year,
                 // otherwise minus one. For example, current 2020-04-01 with MoveToNextFy false
                 // expects the file's period to be 2019-04-01. Only the date part is compared.
-                if (Business.Data.Common.GlobalProperty.Instance.CompanySettings.Period.Date.AddYears(fyMovingCount).Date == cps.Period.Date)
+                if (Business.Data.Common.GlobalProperty.Instance.CompanySettings.Period.Date.AddYears(fyMovingCount).Date == companyRow.Period.Date)
                 {
 
 
@@ -110,12 +105,12 @@ namespace InvPlusDBProvider
                     {
                         // CompanyIdentity is read in a separate query so that a file without that
                         // column throws here and is caught, leaving a period match enough.
-                        cps = Dapper.SqlMapper.Query<Business.Data.company>(db, "select CompanyIdentity from company limit 1").FirstOrDefault();
+                        companyRow = db.Query<Business.Data.company>("select CompanyIdentity from company limit 1").FirstOrDefault();
 
                         // A file with a blank identity is accepted for any company.
-                        if (string.IsNullOrWhiteSpace(cps.CompanyIdentity)) return true;
+                        if (string.IsNullOrWhiteSpace(companyRow.CompanyIdentity)) return true;
 
-                        if (cps.CompanyIdentity == Business.Data.Common.GlobalProperty.Instance.CompanySettings.CompanyIdentity) return true; else return false;
+                        return companyRow.CompanyIdentity == Business.Data.Common.GlobalProperty.Instance.CompanySettings.CompanyIdentity;
                     }
                     catch
                     {

@@ -20,7 +20,7 @@ namespace InvPlusDBProvider
         public List<General_Ledger> getLedgerTransactions(Heads head, DateTime fromDate, DateTime toDate)
         {
 
-            String filter = "";
+            string filter = "";
             // The branch condition is added only when more than one branch exists; with one branch
             // every row is included.
             if (GlobalProperty.Instance.BranchInfo.Count() > 1) { filter = " and branch_id =" + SelectedBranchId.ToString(); }
@@ -66,10 +66,10 @@ namespace InvPlusDBProvider
 
                 if (GlobalProperty.Instance.LedgerExtractonFromTransactions.Contains(head.Group_Id.ToString()))
                 {
-                    List<General_Ledger> retvalSec = getSpecialLedgerExtract(head, fromDate, toDate);
-                    if (retvalSec != null && retvalSec.Count > 0)
+                    List<General_Ledger> extractLines = getSpecialLedgerExtract(head, fromDate, toDate);
+                    if (extractLines != null && extractLines.Count > 0)
                     {
-                        results.AddRange(retvalSec);
+                        results.AddRange(extractLines);
                     }
                     // Sorting happens only when the special extract was requested; otherwise rows
                     // keep the query's order.
@@ -171,22 +171,22 @@ namespace InvPlusDBProvider
 
                 if (GlobalProperty.Instance.LedgerExtractonFromTransactions.Contains(head.Group_Id.ToString()))
                 {
-                    List<General_Ledger> retvalSec = getSpecialLedgerExtract(head, fromDate, toDate);
-                    if (retvalSec != null && retvalSec.Count > 0)
+                    List<General_Ledger> extractLines = getSpecialLedgerExtract(head, fromDate, toDate);
+                    if (extractLines != null && extractLines.Count > 0)
                     {
                         // An 'OB' row from the special extract is folded into the opening entry
                         // instead of being listed, so the report shows one opening line. A side
                         // with nothing to sum is null and counts as 0.
-                        var obVAlues = retvalSec.Where(s => s.vratype == "OB").FirstOrDefault();
-                        if (obVAlues != null)
+                        var extractOpening = extractLines.Where(s => s.vratype == "OB").FirstOrDefault();
+                        if (extractOpening != null)
                         {
-                            results[0].credit = (results[0].credit ?? 0) + (obVAlues.credit ?? 0);
-                            results[0].debit = (results[0].debit ?? 0) + (obVAlues.debit ?? 0);
-                            retvalSec.Remove(obVAlues);
+                            results[0].credit = (results[0].credit ?? 0) + (extractOpening.credit ?? 0);
+                            results[0].debit = (results[0].debit ?? 0) + (extractOpening.debit ?? 0);
+                            extractLines.Remove(extractOpening);
                         }
-                        results.AddRange(retvalSec);
+                        results.AddRange(extractLines);
                     }
-                    retvalSec = null;
+                    extractLines = null;
                     // OrderBy is stable, so the opening entry stays ahead of other rows dated
                     // fromDate after the extract rows are merged in.
                     results = results.OrderBy(s => s.date).ToList();

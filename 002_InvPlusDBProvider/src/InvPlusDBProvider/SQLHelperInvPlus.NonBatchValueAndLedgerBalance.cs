@@ -20,7 +20,7 @@ namespace InvPlusDBProvider
         /// price the quantity from the rows, Average uses a rounded mean rate, and Standard always
         /// uses the item's own lc. Any other valuation type returns 0.
         /// </summary>
-        private decimal GetStockValueForNonBatch(int valuationType, Items selectedItem, List<Items_StockReports> result, long uom, decimal stockQty, string TransactionType, bool fullExtract)
+        private decimal GetStockValueForNonBatch(int valuationType, Items selectedItem, List<Items_StockReports> result, long uom, decimal stockQty, string transactionType, bool fullExtract)
         {
 
             decimal closStkValue = 0;
@@ -29,10 +29,10 @@ namespace InvPlusDBProvider
                 result = result.Where(s => s.uom == uom && ((s.type == "O" && s.Transaction_Type == "CB") || (!fullExtract && s.Transaction_Type == "OB") || s.type == "P" || s.type == "C" || s.type == "IN")).OrderBy(s => s.bill_dt).ToList();
                 // For an opening balance with a full extract, only closing balance rows of type O
                 // are kept. Without a full extract, only OB rows are kept.
-                if (TransactionType == "OB" && fullExtract)
+                if (transactionType == "OB" && fullExtract)
                     result = result.Where(s => s.type == "O" && s.Transaction_Type == "CB").ToList();
 
-                if (TransactionType == "OB" && !fullExtract)
+                if (transactionType == "OB" && !fullExtract)
                     result = result.Where(s => s.Transaction_Type == "OB").ToList();
                 if (valuationType == (int)StockValuationType.Lifo)
                 {
@@ -66,7 +66,7 @@ namespace InvPlusDBProvider
                         closStkValue += (item.lc ?? 0) * Math.Abs(stockBalQty);
                         // After the first negative balance is reset to zero, every later row is
                         // valued in full.
-                        if (stockBalQty < 0) stockBalQty = 0;
+                        stockBalQty = 0;
                     }
                 }
             }
@@ -75,12 +75,12 @@ namespace InvPlusDBProvider
             {
                 // For an opening balance the opening rows of type O are kept too, so that the
                 // OB-only filter below still has them when there is no full extract.
-                result = result.Where(s => s.uom == uom && ((s.type == "O" && (s.Transaction_Type == "CB" || TransactionType == "OB")) || s.type == "P" || s.type == "C" || s.type == "IN")).ToList();
+                result = result.Where(s => s.uom == uom && ((s.type == "O" && (s.Transaction_Type == "CB" || transactionType == "OB")) || s.type == "P" || s.type == "C" || s.type == "IN")).ToList();
 
-                if (TransactionType == "OB" && fullExtract)
+                if (transactionType == "OB" && fullExtract)
                     result = result.Where(s => s.type == "O" && s.Transaction_Type == "CB").ToList();
 
-                if (TransactionType == "OB" && !fullExtract)
+                if (transactionType == "OB" && !fullExtract)
                     result = result.Where(s => s.Transaction_Type == "OB").ToList();
 
                 result = result.Where(s => s.type == "O" || s.type == "P" || s.type == "C" || s.type == "IN").ToList();
@@ -137,25 +137,25 @@ namespace InvPlusDBProvider
                 // columns follow the first select's order, credit then debit.
                 stringBuilder.AppendLine(" select ifnull(sum(credit),0) as credit, ifnull(sum(debit),0) as debit from ( " +
                    "select  ifnull(sum(credit),0) as credit, ifnull(sum(debit),0) as debit from ("); 
-                stringBuilder.AppendLine(string.Format(SQLTraderTransactionOB, (object)head.Head_Id, (object)condition));
+                stringBuilder.AppendLine(string.Format(SQLTraderTransactionOB, head.Head_Id, condition));
                 stringBuilder.AppendLine("   union all ");
                 stringBuilder.AppendLine(string.Format(SQLTraderTransaction,
-                    (object)head.Head_Id, (object)Extensions.ConvertToDbStringDateOnly(GlobalProperty.Instance.FyearStart), (object)Extensions.ConvertToDbStringDateOnly(GlobalProperty.Instance.FyearEnd), (object)" and Head_Id=-1 ", (object)condition) + ") where vratype != 'J'");
+                    head.Head_Id, GlobalProperty.Instance.FyearStart.ConvertToDbStringDateOnly(), GlobalProperty.Instance.FyearEnd.ConvertToDbStringDateOnly(), " and Head_Id=-1 ", condition) + ") where vratype != 'J'");
 
                 stringBuilder.AppendLine("   union all ");
-                stringBuilder.AppendLine(string.Format("select sum(credit) as credit,sum(debit) as debit from cashbook where Head_Id={0} and vratype='J' and date(date) between date('{1}') and  date('{2}') {3}", head.Head_Id, Extensions.ConvertToDbStringDateOnly(GlobalProperty.Instance.FyearStart), Extensions.ConvertToDbStringDateOnly(GlobalProperty.Instance.FyearEnd), condition));
+                stringBuilder.AppendLine(string.Format("select sum(credit) as credit,sum(debit) as debit from cashbook where Head_Id={0} and vratype='J' and date(date) between date('{1}') and  date('{2}') {3}", head.Head_Id, GlobalProperty.Instance.FyearStart.ConvertToDbStringDateOnly(), GlobalProperty.Instance.FyearEnd.ConvertToDbStringDateOnly(), condition));
                 stringBuilder.AppendLine("  ) ");
 
             }
             else
             {
                 stringBuilder.AppendLine(" select ifnull(sum(credit),0) as credit, ifnull(sum(debit),0) as debit from ( ");
-                stringBuilder.AppendLine(string.Format(SQLTraderTransactionOB, (object)head.Head_Id, (object)condition));
+                stringBuilder.AppendLine(string.Format(SQLTraderTransactionOB, head.Head_Id, condition));
                 stringBuilder.AppendLine("   union all "); 
                 // For heads that are not cash accounts, the ledger_id filter is removed from the
                 // template before formatting.
                 stringBuilder.AppendLine(string.Format(SQLTraderTransaction.Replace("and pm.ledger_id={0}", ""),
-                    (object)head.Head_Id, (object)Extensions.ConvertToDbStringDateOnly(GlobalProperty.Instance.FyearStart), (object)Extensions.ConvertToDbStringDateOnly(GlobalProperty.Instance.FyearEnd), (object)"", (object)condition));
+                    head.Head_Id, GlobalProperty.Instance.FyearStart.ConvertToDbStringDateOnly(), GlobalProperty.Instance.FyearEnd.ConvertToDbStringDateOnly(), "", condition));
                 stringBuilder.AppendLine("  ) ");
             }
 
@@ -163,25 +163,25 @@ namespace InvPlusDBProvider
             General_Ledger result = new General_Ledger() { credit = 0, debit = 0 };
             // The main query and the special extract run in parallel. Both are awaited before
             // their figures are combined.
-            var testRun = Task.Factory.StartNew(() =>
+            var mainQueryTask = Task.Factory.StartNew(() =>
             {
                 result = DbInstnace.DbConnection.Query<General_Ledger>(stringBuilder.ToString()).FirstOrDefault();
             });
             General_Ledger resultSpl = new General_Ledger() { credit = 0, debit = 0 };
-            var testRunSpl = Task.Factory.StartNew(() =>
+            var extractTask = Task.Factory.StartNew(() =>
             {
                 // The extract runs only for groups listed in LedgerExtractonFromTransactions.
                 // Otherwise resultSpl stays at zero.
                 if (GlobalProperty.Instance.LedgerExtractonFromTransactions.Contains(head.Group_Id.ToString()))
                 {
-                    var dt = getSpecialLedgerExtract(head, GlobalProperty.Instance.FyearStart, GlobalProperty.Instance.FyearEnd);
-                    resultSpl.credit = dt.Sum(s => s.credit);
-                    resultSpl.debit = dt.Sum(s => s.debit);
-                    dt = null;
+                    var extractLines = getSpecialLedgerExtract(head, GlobalProperty.Instance.FyearStart, GlobalProperty.Instance.FyearEnd);
+                    resultSpl.credit = extractLines.Sum(s => s.credit);
+                    resultSpl.debit = extractLines.Sum(s => s.debit);
+                    extractLines = null;
                 }
 
             });
-            Task.WaitAll(new Task[2] { testRun, testRunSpl });
+            Task.WaitAll(mainQueryTask, extractTask);
             // If the main query returns no row, result is null at this point.
             result.credit = result.credit + resultSpl.credit;
             result.debit = result.debit + resultSpl.debit;

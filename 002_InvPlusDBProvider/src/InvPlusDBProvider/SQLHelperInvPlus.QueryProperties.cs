@@ -40,11 +40,9 @@ namespace InvPlusDBProvider
         {
             if (GlobalProperty.Instance.DefaultSettings.enable_free_qty && GlobalProperty.Instance.DefaultSettings.free_qty_include_in_stock)
             {
-                _IncludeFreeQty= " ifnull(qty_free,0) ";
-                return _IncludeFreeQty;
+                return " ifnull(qty_free,0) ";
             }
-            _IncludeFreeQty = " 0 ";
-            return _IncludeFreeQty;
+            return " 0 ";
         }
         public string SQL_Stock_by_QTY { get { return _SQL_Stock_by_QTY; } }
 
@@ -105,8 +103,7 @@ namespace InvPlusDBProvider
             _logger.Trace(String.Format(SQL_Stock_by_QTY, selectedItem.Id, options));
             // ExecuteScalar<decimal> needs the query to return one numeric value in its first
             // column.
-            decimal QTY = DbInstnace.DbConnection.ExecuteScalar<decimal>(String.Format(SQL_Stock_by_QTY, selectedItem.Id, options));
-            return QTY;
+            return DbInstnace.DbConnection.ExecuteScalar<decimal>(String.Format(SQL_Stock_by_QTY, selectedItem.Id, options));
         }
     }
 

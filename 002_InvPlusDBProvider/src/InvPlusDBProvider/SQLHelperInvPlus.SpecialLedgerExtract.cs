@@ -10,7 +10,6 @@ using Business.Data.Common;
 using LocalResources;
 using System.Data.SQLite;
 using System.Text;
-using System.Data;
 using NLog;
 
 namespace InvPlusDBProvider
@@ -36,7 +35,7 @@ namespace InvPlusDBProvider
 
 
                 _logger.Trace(string.Format(sbQuery.ToString()));
-                ledgerLines = DbInstnace.DbConnection.Query(sbQuery.ToString(), (object)null, (IDbTransaction)null, true, (int?)null, new CommandType?()).Select(s => new General_Ledger
+                ledgerLines = DbInstnace.DbConnection.Query(sbQuery.ToString()).Select(s => new General_Ledger
                 {
                     credit = Convert.ToDecimal(s.credit),
                     debit = Convert.ToDecimal(s.debit),
@@ -56,40 +55,40 @@ namespace InvPlusDBProvider
             else
             {
 
-                string sbAccountLines = getSpecialLedgerString(head);
+                string specialLedgerSql = getSpecialLedgerString(head);
 
 
                 // The opening balance sums every entry from the financial year start up to the day
                 // before fromDate. For fromDate 10 April with the year starting 1 April, this
                 // covers 1 to 9 April.
-                sbQuery.AppendLine(string.Format($"select sum(credit) as credit, sum(debit) as debit from ( " + sbAccountLines + " ) "
+                sbQuery.AppendLine(string.Format("select sum(credit) as credit, sum(debit) as debit from ( " + specialLedgerSql + " ) "
                    , head.Head_Id, GlobalProperty.Instance.FyearStart.ConvertToDbStringDateOnly(), fromDate.Date.AddDays(-1).ConvertToDbStringDateOnly()));
 
 
-                _logger.Trace(string.Format($"getSpecialLedgerExtract getting ob from financial year starting up to from date : " + sbQuery.ToString()));
+                _logger.Trace(string.Format("getSpecialLedgerExtract getting ob from financial year starting up to from date : " + sbQuery.ToString()));
 
 
 
                 // The semicolon separates the opening-balance query from the detail query so that
                 // both run in one batch and are read back in the same order.
                 sbQuery.AppendLine(";");
-                sbQuery.AppendLine(string.Format(sbAccountLines, head.Head_Id, fromDate.ConvertToDbStringDateOnly(), toDate.ConvertToDbStringDateOnly()));
+                sbQuery.AppendLine(string.Format(specialLedgerSql, head.Head_Id, fromDate.ConvertToDbStringDateOnly(), toDate.ConvertToDbStringDateOnly()));
 
-                using (var lmulitipleMap = DbInstnace.DbConnection.QueryMultipleAsync(sbQuery.ToString()).Result)
+                using (var multipleResults = DbInstnace.DbConnection.QueryMultipleAsync(sbQuery.ToString()).Result)
                 {
-                    var totaldebitcreditOpening = lmulitipleMap.Read<General_Ledger>(true).FirstOrDefault();
+                    var openingLine = multipleResults.Read<General_Ledger>().FirstOrDefault();
 
 
                     // FirstOrDefault can return null, for example when the multi-query yields no
                     // first result; this line would then throw, so the SUM query is relied on to
                     // produce a row.
-                    totaldebitcreditOpening.date = fromDate.Date;
-                    totaldebitcreditOpening.vratype = "OB";
+                    openingLine.date = fromDate.Date;
+                    openingLine.vratype = "OB";
 
 
-                    _logger.Trace(string.Format($"getSpecialLedgerExtract getting the CB : " + sbQuery.ToString()));
+                    _logger.Trace(string.Format("getSpecialLedgerExtract getting the CB : " + sbQuery.ToString()));
 
-                    var ledgerLineswithOpening = lmulitipleMap.Read<dynamic>(true).Select(s => new General_Ledger
+                    var detailLines = multipleResults.Read<dynamic>().Select(s => new General_Ledger
                     {
                         credit = Convert.ToDecimal(s.credit),
                         debit = Convert.ToDecimal(s.debit),
@@ -105,12 +104,12 @@ namespace InvPlusDBProvider
 
                     // The opening line is added first so that it comes before the detail lines in
                     // the output.
-                    ledgerLines.Add(totaldebitcreditOpening);
+                    ledgerLines.Add(openingLine);
 
-                    if (ledgerLineswithOpening != null && ledgerLineswithOpening.Count > 0)
-                    { ledgerLines.AddRange(ledgerLineswithOpening); }
+                    if (detailLines != null && detailLines.Count > 0)
+                    { ledgerLines.AddRange(detailLines); }
 
-                    ledgerLineswithOpening = null;
+                    detailLines = null;
                 }
             }
 

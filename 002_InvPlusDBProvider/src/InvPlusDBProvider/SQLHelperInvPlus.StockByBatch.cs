@@ -26,14 +26,14 @@ namespace InvPlusDBProvider
             // in any case removes the location filter.
             if (options == "") options = " and loc_id=" + selectedItem.default_Loc_Id;
             if (options.ToUpper() == "ALL") options = "";
-            var Sales_Ledger = new List<Sales_Ledger>();
+            var batchLines = new List<Sales_Ledger>();
 
             var batchQuery = new StringBuilder();
             batchQuery.AppendLine(string.Format(SQL_Stock_by_QTY_AllBatch, string.Format(SQL_Stock_by_QTY_Amount, selectedItem.Id, GlobalProperty.Instance.FyearStart.ConvertToDbStringDateOnly(),
                 GlobalProperty.Instance.FyearEnd.ConvertToDbStringDateOnly(), "CB", options)));
             _logger.Trace(batchQuery.ToString());
 
-            foreach (Items_StockReports batchItems in DbInstnace.DbConnection.Query(batchQuery.ToString()).Select(s =>
+            foreach (Items_StockReports batch in DbInstnace.DbConnection.Query(batchQuery.ToString()).Select(s =>
              {
                  return new Items_StockReports
                  {
@@ -53,53 +53,53 @@ namespace InvPlusDBProvider
              }).ToList())
             {
                 var itm = new Sales_Ledger();
-                decimal? QtyToAdd = (decimal?)batchItems.Net_qty_CB;
-                decimal? dblBatchRate = batchItems.rate;
+                decimal? qtyToAdd = batch.Net_qty_CB;
+                decimal? batchRate = batch.rate;
                 // A batch with no rate or a zero rate falls back to the item's selling rate, and
                 // to zero if that is also missing.
-                if ((dblBatchRate ?? 0) == 0) dblBatchRate = selectedItem.selling_rate ?? 0;
-                if (selectedItem.unit != batchItems.uom)
+                if ((batchRate ?? 0) == 0) batchRate = selectedItem.selling_rate ?? 0;
+                if (selectedItem.unit != batch.uom)
                 {
                     // When the batch unit differs from the item's base unit, a non-positive rate
                     // is replaced by the selling rate for that unit.
-                    if ((batchItems.rate ?? 0) <= 0) dblBatchRate = GlobalUtil.Instance.getItemUOMSellingRate(selectedItem, batchItems.uom);
+                    if ((batch.rate ?? 0) <= 0) batchRate = GlobalUtil.Instance.getItemUOMSellingRate(selectedItem, batch.uom);
                     try
                     {
                         // Any exception from the unit rate lookup here is swallowed, so the rate
                         // already set is kept.
-                        if ((dblBatchRate ?? 0) <= 0) dblBatchRate = GlobalUtil.Instance.getItemUOMSellingRate(selectedItem, batchItems.uom);
+                        if ((batchRate ?? 0) <= 0) batchRate = GlobalUtil.Instance.getItemUOMSellingRate(selectedItem, batch.uom);
                     }
                     catch { }
                 }
                 // Quantity already entered on the current bill is taken off the batch, matched by
                 // item, batch, unit and MRP; for example a batch closing at 10 with 3 and 2 on new
                 // lines yields 5.
-                if (selectedSalesItems != null && selectedSalesItems.Count(s => s.IsNewEntry == true && s.Item_Id == selectedItem.Id && s.Unique_Batch_ID == batchItems.Unique_Batch_ID && s.uom == batchItems.uom && s.mrp == (batchItems.mrp)) > 0)
+                if (selectedSalesItems != null && selectedSalesItems.Count(s => s.IsNewEntry == true && s.Item_Id == selectedItem.Id && s.Unique_Batch_ID == batch.Unique_Batch_ID && s.uom == batch.uom && s.mrp == batch.mrp) > 0)
                 {
-                    decimal bnkQty = selectedSalesItems.Where(s => s.IsNewEntry == true && s.Item_Id == selectedItem.Id && s.Unique_Batch_ID == batchItems.Unique_Batch_ID && s.uom == batchItems.uom && s.mrp == (batchItems.mrp)).Sum(s => s.qty);
-                    QtyToAdd = QtyToAdd - bnkQty;
+                    decimal qtyOnBill = selectedSalesItems.Where(s => s.IsNewEntry == true && s.Item_Id == selectedItem.Id && s.Unique_Batch_ID == batch.Unique_Batch_ID && s.uom == batch.uom && s.mrp == batch.mrp).Sum(s => s.qty);
+                    qtyToAdd = qtyToAdd - qtyOnBill;
                 }
                 // Batches whose remaining quantity is zero or negative after the bill deduction
                 // are dropped.
-                if (QtyToAdd != null && QtyToAdd > 0)
+                if (qtyToAdd != null && qtyToAdd > 0)
                 {
                     itm.Id = selectedItem.Id;
                     itm.item_name = selectedItem.name + " " + selectedItem.packing;
-                    itm.batch_no = batchItems.batch_no;
-                    itm.batch_dt = batchItems.batch_dt;
-                    itm.mrp = batchItems.mrp;
-                    itm.qty = (decimal)QtyToAdd;
-                    itm.stock_qty = (decimal?)QtyToAdd;
-                    itm.min_qty = selectedItem.reorder_level == null ? (decimal?)null : (decimal)selectedItem.reorder_level;
-                    itm.lc = (decimal)(batchItems.lc ?? 0);
-                    itm.selling_rate = (decimal)(dblBatchRate ?? 0);
-                    itm.rack_no = (selectedItem.rack_no ?? "");
-                    itm.expire_dt = batchItems.expire_dt;
-                    itm.description = batchItems.description;
-                    itm.purchase_uom = batchItems.uom;
-                    itm.uom = batchItems.uom;
-                    itm.Unique_Batch_ID = batchItems.Unique_Batch_ID;
-                    itm.purchase_BillNo = batchItems.bill_no;
+                    itm.batch_no = batch.batch_no;
+                    itm.batch_dt = batch.batch_dt;
+                    itm.mrp = batch.mrp;
+                    itm.qty = (decimal)qtyToAdd;
+                    itm.stock_qty = qtyToAdd;
+                    itm.min_qty = selectedItem.reorder_level;
+                    itm.lc = batch.lc ?? 0;
+                    itm.selling_rate = batchRate ?? 0;
+                    itm.rack_no = selectedItem.rack_no ?? "";
+                    itm.expire_dt = batch.expire_dt;
+                    itm.description = batch.description;
+                    itm.purchase_uom = batch.uom;
+                    itm.uom = batch.uom;
+                    itm.Unique_Batch_ID = batch.Unique_Batch_ID;
+                    itm.purchase_BillNo = batch.bill_no;
                     // The unit's decimal part becomes a numeric mask, for example "n2" for two
                     // decimals; an unknown unit gives "n0".
                     itm.unit_mask = "n" + GlobalProperty.Instance.UnitType.Where(s => s.Id == itm.uom).Select(s => s.decimal_part ?? 0f).DefaultIfEmpty(0).FirstOrDefault().ToString();
@@ -107,10 +107,10 @@ namespace InvPlusDBProvider
                     itm.purchase_uom_symbol = GlobalProperty.Instance.UnitType.Where(s => s.Id == itm.uom).Select(s => s.symbol).DefaultIfEmpty("").FirstOrDefault();
                     itm.item = selectedItem;
                     itm.Branch_Id = SelectedBranchId; 
-                    Sales_Ledger.Add(itm);
+                    batchLines.Add(itm);
                 }
             }
-            return Sales_Ledger;
+            return batchLines;
         }
 
     }

@@ -27,7 +27,7 @@ namespace InvPlusDBProvider
 
             // Convert.ToDecimal turns a null column into 0, so lines with no secondary, intra or
             // additional tax report zero rates and amounts instead of failing.
-            var dbdata = DbInstnace.DbConnection.Query(string.Format(SQLTaxReport,fromDate.ConvertToDbStringDateOnly(),toDate.ConvertToDbStringDateOnly())).Select(
+            var taxLines = DbInstnace.DbConnection.Query(string.Format(SQLTaxReport,fromDate.ConvertToDbStringDateOnly(),toDate.ConvertToDbStringDateOnly())).Select(
                 s =>
                     new clsTaxReport
                     {
@@ -56,31 +56,31 @@ namespace InvPlusDBProvider
                         party_GSTNo = s.party_GSTNo
                     }).ToList();
             // Tax-inclusive lines have their taxes taken out of the amount.
-            dbdata.Where(s=>s.is_tax_inclusive==1).ForEachParallel(s =>
+            taxLines.Where(s=>s.is_tax_inclusive==1).ForEachParallel(s =>
                                                                 {
 
                                                                     s.tax_before_amount = s.amount - s.primary_tax_amt - s.sec_tax_amt - s.intra_tax_amt - s.additional_tax_amt - s.additional_tax_qty_amt;
                                                                 });
 
             // Get all address
-            foreach (var itm in DbInstnace.DbConnection.Query<Business.Data.Sales_address>(@"select max(name) as name,max(phone) as phone,max(email) as email,max(dob) as dob, si.bill_no, si.bill_dt,si.type from Sales_address as si left join Sales_header sh on  (sh.bill_no=si.bill_no and  sh.bill_dt=si.bill_dt and sh.type=si.type and sh.branch_Id=si.branch_Id) where sh.Branch_Id in (" + SelectedBranchId.ToString() + @") and date(si.bill_dt) between date('" + fromDate.ConvertToDbStringDateOnly() + @"') and  date('" + toDate.ConvertToDbStringDateOnly() + @"') group by si.bill_no, si.bill_dt,si.type,si.branch_Id ").ToList())
+            foreach (var address in DbInstnace.DbConnection.Query<Business.Data.Sales_address>(@"select max(name) as name,max(phone) as phone,max(email) as email,max(dob) as dob, si.bill_no, si.bill_dt,si.type from Sales_address as si left join Sales_header sh on  (sh.bill_no=si.bill_no and  sh.bill_dt=si.bill_dt and sh.type=si.type and sh.branch_Id=si.branch_Id) where sh.Branch_Id in (" + SelectedBranchId.ToString() + @") and date(si.bill_dt) between date('" + fromDate.ConvertToDbStringDateOnly() + @"') and  date('" + toDate.ConvertToDbStringDateOnly() + @"') group by si.bill_no, si.bill_dt,si.type,si.branch_Id ").ToList())
             {
 
                 // Matching is on bill number as text, calendar date and type, so one address
                 // applies to every tax line of that bill.
-                var qd = dbdata.Where(s => s.bill_no == itm.bill_no.ToString() && s.bill_dt.Value.Date == itm.bill_dt.Value.Date && s.type == itm.type)?.ToList();
-                if(qd!=null && qd.Count()>0)
+                var billLines = taxLines.Where(s => s.bill_no == address.bill_no.ToString() && s.bill_dt.Value.Date == address.bill_dt.Value.Date && s.type == address.type)?.ToList();
+                if(billLines!=null && billLines.Count()>0)
                 {
                     // The address query groups per bill and takes max() of each field, so a bill
                     // with several address rows still yields one name, e.g. "Ravi - Cash".
-                    qd.ForEach(s=> s.party = itm.Name + " - Cash");
+                    billLines.ForEach(s=> s.party = address.Name + " - Cash");
                 }
             }
             
 
 
 
-            return dbdata;
+            return taxLines;
         }
     }
 }

@@ -25,13 +25,13 @@ namespace InventoryPlus
                 {
                 try
                 {
-                    var Columnchek = cnn.Query("PRAGMA table_info(Sales_header)");
+                    var columns = cnn.Query("PRAGMA table_info(Sales_header)");
 
                     // brokerage_Id on Sales_header marks this block as applied. It is added
                     // further down, so if any earlier statement fails, the rollback leaves the
                     // marker missing and the whole block runs again next time.
-                    if (Columnchek != null)
-                        if (Columnchek.Where(s => s.name == "brokerage_Id").Count() == 0)
+                    if (columns != null)
+                        if (columns.Where(s => s.name == "brokerage_Id").Count() == 0)
                         {
 
                             cnn.Execute(@"create table if not exists Brokerage (
@@ -125,9 +125,9 @@ namespace InventoryPlus
                         }
                     // nil_stock on Purchase_invoice marks this block. The uom column must be added
                     // before the index below, because the index lists it.
-                    Columnchek = cnn.Query("PRAGMA table_info(Purchase_invoice)");
-                    if (Columnchek != null)
-                        if (Columnchek.Where(s => s.name == "nil_stock").Count() == 0)
+                    columns = cnn.Query("PRAGMA table_info(Purchase_invoice)");
+                    if (columns != null)
+                        if (columns.Where(s => s.name == "nil_stock").Count() == 0)
                         {
 
                             cnn.Execute(@"alter TABLE Purchase_invoice ADD nil_stock INTEGER");
@@ -151,9 +151,9 @@ namespace InventoryPlus
                             // This is nested, so uom_selling_rate is only added when the nil_stock
                             // block also runs. A schema that already has nil_stock never gets
                             // these two columns from this path.
-                            Columnchek = cnn.Query("PRAGMA table_info(Items)");
-                            if (Columnchek != null)
-                                if (Columnchek.Where(s => s.name == "uom_selling_rate").Count() == 0)
+                            columns = cnn.Query("PRAGMA table_info(Items)");
+                            if (columns != null)
+                                if (columns.Where(s => s.name == "uom_selling_rate").Count() == 0)
                                 {
                                     cnn.Execute(@"alter TABLE Items ADD uom_selling_rate NUMERIC");
                                     cnn.Execute(@"alter TABLE Items ADD uom_mrp NUMERIC");
@@ -164,25 +164,25 @@ namespace InventoryPlus
 
                     // This adds the code column on its own. The same marker is checked again
                     // further down.
-                    Columnchek = cnn.Query("PRAGMA table_info(Items)");
-                    if (Columnchek != null)
-                        if (Columnchek.Where(s => s.name == "code").Count() == 0)
+                    columns = cnn.Query("PRAGMA table_info(Items)");
+                    if (columns != null)
+                        if (columns.Where(s => s.name == "code").Count() == 0)
                         {
 
                             cnn.Execute(@"alter TABLE Items ADD code  VARCHAR (30)");
                         }
 
-                    Columnchek = cnn.Query("PRAGMA table_info(Heads)");
-                    if (Columnchek != null)
-                        if (Columnchek.Where(s => s.name == "cust_code").Count() == 0)
+                    columns = cnn.Query("PRAGMA table_info(Heads)");
+                    if (columns != null)
+                        if (columns.Where(s => s.name == "cust_code").Count() == 0)
                         {
 
                             cnn.Execute(@"alter TABLE Heads ADD cust_code   VARCHAR (30)");
                         }
 
-                    Columnchek = cnn.Query("PRAGMA table_info(company)");
-                    if (Columnchek != null)
-                        if (Columnchek.Where(s => s.name == "Currency_Symbol").Count() == 0)
+                    columns = cnn.Query("PRAGMA table_info(company)");
+                    if (columns != null)
+                        if (columns.Where(s => s.name == "Currency_Symbol").Count() == 0)
                         {
 
                             cnn.Execute(@"alter TABLE company ADD Currency_Symbol  VARCHAR (2)");
@@ -197,20 +197,20 @@ namespace InventoryPlus
                             // The first user's LocalCulture is used as a region name. With no
                             // users, "en-IN" is used. A NULL or unknown value still makes
                             // RegionInfo throw, which rolls back the whole upgrade.
-                            var LocalCulture = new System.Globalization.RegionInfo(cnn.Query<string>("select LocalCulture from Users limit 1").DefaultIfEmpty("en-IN").First());
+                            var region = new System.Globalization.RegionInfo(cnn.Query<string>("select LocalCulture from Users limit 1").DefaultIfEmpty("en-IN").First());
                             // Dapper binds the anonymous object's CurrencySymbol and
                             // ISOCurrencySymbol properties to the @CurrencySymbol and
                             // @ISOCurrencySymbol parameters. For en-IN this gives the rupee sign
                             // and "INR". The word after the decimal and both decimal counts are
                             // fixed values.
-                            cnn.Execute("update company  set Currency_No_Of_DecimalPlace=2, Currency_No_Of_DecimalPlace_AmountWord=2, Currency_Symbol=@CurrencySymbol, Currency_Formal_Name=@ISOCurrencySymbol, Currency_Rep_Word_After_Decimal='paise'  ", new { LocalCulture.CurrencySymbol, LocalCulture.ISOCurrencySymbol });
+                            cnn.Execute("update company  set Currency_No_Of_DecimalPlace=2, Currency_No_Of_DecimalPlace_AmountWord=2, Currency_Symbol=@CurrencySymbol, Currency_Formal_Name=@ISOCurrencySymbol, Currency_Rep_Word_After_Decimal='paise'  ", new { region.CurrencySymbol, region.ISOCurrencySymbol });
                         }
 
                     // Items.code was already added in the block above, so allow_Nill_Stock marks
                     // this block.
-                    Columnchek = cnn.Query("PRAGMA table_info(Items)");
-                    if (Columnchek != null)
-                        if (Columnchek.Where(s => s.name == "allow_Nill_Stock").Count() == 0)
+                    columns = cnn.Query("PRAGMA table_info(Items)");
+                    if (columns != null)
+                        if (columns.Where(s => s.name == "allow_Nill_Stock").Count() == 0)
                         {
                             cnn.Execute(@"alter TABLE Items ADD allow_Nill_Stock BOOLEAN");
                             cnn.Execute(@"alter TABLE defaults ADD enable_item_name_edit_in_sales BOOLEAN");
@@ -218,9 +218,9 @@ namespace InventoryPlus
 
                     // item_name on Sales_invoice marks this block. It also adds Sales_header.note
                     // and Purchase_invoice.qty_free.
-                    Columnchek = cnn.Query("PRAGMA table_info(Sales_invoice)");
-                    if (Columnchek != null)
-                        if (Columnchek.Where(s => s.name == "item_name").Count() == 0)
+                    columns = cnn.Query("PRAGMA table_info(Sales_invoice)");
+                    if (columns != null)
+                        if (columns.Where(s => s.name == "item_name").Count() == 0)
                         {
                             cnn.Execute(@"alter TABLE Sales_invoice ADD item_name  VARCHAR (90)");
 
@@ -231,9 +231,9 @@ namespace InventoryPlus
                     // discount_coupon on Sales_header marks this block. The CREATE TABLE and
                     // CREATE INDEX statements here have no "if not exists", so this block must
                     // only run while the marker is missing.
-                    Columnchek = cnn.Query("PRAGMA table_info(Sales_header)");
-                    if (Columnchek != null)
-                        if (Columnchek.Where(s => s.name == "discount_coupon").Count() == 0)
+                    columns = cnn.Query("PRAGMA table_info(Sales_header)");
+                    if (columns != null)
+                        if (columns.Where(s => s.name == "discount_coupon").Count() == 0)
                         {
                             cnn.Execute(@"alter TABLE Sales_header ADD discount_coupon  VARCHAR (20)");
                             cnn.Execute(@"alter TABLE Heads ADD discount_coupon  VARCHAR (20)");
@@ -297,9 +297,9 @@ namespace InventoryPlus
                         }
                     // inv_no_forstock marks this block, which also adds creator fields to
                     // Sales_header.
-                    Columnchek = cnn.Query("PRAGMA table_info(Purchase_invoice)");
-                    if (Columnchek != null)
-                        if (Columnchek.Where(s => s.name == "inv_no_forstock").Count() == 0)
+                    columns = cnn.Query("PRAGMA table_info(Purchase_invoice)");
+                    if (columns != null)
+                        if (columns.Where(s => s.name == "inv_no_forstock").Count() == 0)
                         {
                             cnn.Execute(@"alter TABLE Purchase_invoice ADD inv_no_forstock VARCHAR(20)");
                             cnn.Execute(@"alter TABLE Purchase_invoice ADD inv_dt_forStock DATETIME");
@@ -322,9 +322,9 @@ namespace InventoryPlus
                         }
                     // group_Id on Items marks this block. It is the largest block and sets up
                     // custom fields, stock registers and locations.
-                    Columnchek = cnn.Query("PRAGMA table_info(Items)");
-                    if (Columnchek != null)
-                        if (Columnchek.Where(s => s.name == "group_Id").Count() == 0)
+                    columns = cnn.Query("PRAGMA table_info(Items)");
+                    if (columns != null)
+                        if (columns.Where(s => s.name == "group_Id").Count() == 0)
                         {
                             cnn.Execute(@"alter TABLE Items ADD group_Id INTEGER");
                             // Items now link to their group by id instead of by name. This runs
@@ -528,9 +528,9 @@ namespace InventoryPlus
                                                     is_deleted BOOLEAN); ");
                         }
                     // enable_free_qty, the block's first column, marks this block.
-                    Columnchek = cnn.Query("PRAGMA table_info(defaults)");
-                    if (Columnchek != null)
-                        if (Columnchek.Where(s => s.name == "enable_free_qty").Count() == 0)
+                    columns = cnn.Query("PRAGMA table_info(defaults)");
+                    if (columns != null)
+                        if (columns.Where(s => s.name == "enable_free_qty").Count() == 0)
                         {
                             cnn.Execute(@"alter TABLE defaults ADD enable_free_qty BOOLEAN");
                             // Stock_register must already exist here, so this block depends on the
@@ -557,9 +557,9 @@ namespace InventoryPlus
 
                     // alt_net_amount on Sales_header marks this block. It also needs
                     // RegisterationInfo from the block above.
-                    Columnchek = cnn.Query("PRAGMA table_info(Sales_header)");
-                    if (Columnchek != null)
-                        if (Columnchek.Where(s => s.name == "alt_net_amount").Count() == 0)
+                    columns = cnn.Query("PRAGMA table_info(Sales_header)");
+                    if (columns != null)
+                        if (columns.Where(s => s.name == "alt_net_amount").Count() == 0)
                         {
                             cnn.Execute(@"alter TABLE Sales_invoice ADD fld1 VARCHAR(30)");
                             cnn.Execute(@"alter TABLE Sales_invoice ADD fld2 VARCHAR(30)");
@@ -581,9 +581,9 @@ namespace InventoryPlus
                         }
 
                     // discount_per on Items marks this block.
-                    Columnchek = cnn.Query("PRAGMA table_info(Items)");
-                    if (Columnchek != null)
-                        if (Columnchek.Where(s => s.name == "discount_per").Count() == 0)
+                    columns = cnn.Query("PRAGMA table_info(Items)");
+                    if (columns != null)
+                        if (columns.Where(s => s.name == "discount_per").Count() == 0)
                         {
                             cnn.Execute(@"alter TABLE Items ADD discount_per NUMERIC");
                             cnn.Execute(@"alter TABLE Items ADD discount_max_amt NUMERIC");
@@ -632,7 +632,7 @@ namespace InventoryPlus
                 catch (Exception ex)
                 {
                     // The error is logged and rethrown, so the caller knows the upgrade failed.
-                    this._logger.Error(ex);
+                    _logger.Error(ex);
                     transaction.Rollback();
                     throw;
                 }

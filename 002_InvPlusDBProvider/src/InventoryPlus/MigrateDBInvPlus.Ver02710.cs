@@ -38,14 +38,14 @@ namespace InventoryPlus
                     try
                     {
                        //check if exist or not
-                        var childResult = cn.Query("PRAGMA table_info(software_type)");
-                        if (childResult != null)
+                        var softwareTypeColumns = cn.Query("PRAGMA table_info(software_type)");
+                        if (softwareTypeColumns != null)
                         {
                             // The presence of IsJewellery marks this whole block as applied. Every
                             // statement here must stay in this block and in this order: the column
                             // checked must be added, and the updates must follow the ADD
                             // statements they fill.
-                            if (childResult.Where(s => s.name == "IsJewellery").Count() == 0)
+                            if (softwareTypeColumns.Where(s => s.name == "IsJewellery").Count() == 0)
                             {
                                 //Please mention mandatorily in this manner 
                                 //Begin
@@ -105,13 +105,13 @@ namespace InventoryPlus
                                 //End
                             }
                         }
-                        var childResult1 = cn.Query("PRAGMA table_info(Sales_header)");
-                        if (childResult1 != null)
+                        var salesHeaderColumns = cn.Query("PRAGMA table_info(Sales_header)");
+                        if (salesHeaderColumns != null)
                         {
                             // The fld6 column on Sales_header marks this block as applied. The
                             // block runs independently of the block above, so a database that
                             // already had IsJewellery still gets these columns.
-                            if (childResult1.Where(s => s.name == "fld6").Count() == 0)
+                            if (salesHeaderColumns.Where(s => s.name == "fld6").Count() == 0)
                             {
                                 //Please mention mandatorily in this manner 
                                 //Begin
@@ -124,13 +124,13 @@ namespace InventoryPlus
                                 //End
                             }
                         }
-                        var childResult2 = cn.Query("PRAGMA table_info(RegisterationInfo)");
-                        if (childResult2 != null)
+                        var registrationInfoColumns = cn.Query("PRAGMA table_info(RegisterationInfo)");
+                        if (registrationInfoColumns != null)
                         {
                             // Enterprise_Partner_Info marks this block as applied. The report
                             // insert below uses a fixed Id, 27, so running it without this guard
                             // would fail on a duplicate key if Id is unique.
-                            if (childResult2.Where(s => s.name == "Enterprise_Partner_Info").Count() == 0)
+                            if (registrationInfoColumns.Where(s => s.name == "Enterprise_Partner_Info").Count() == 0)
                             {
                                 //Please mention mandatorily in this manner 
                                 //Begin
@@ -142,12 +142,12 @@ namespace InventoryPlus
                                 //End
                             }
                         }
-                        var childResult3 = cn.Query("PRAGMA table_info(Purchase_invoice)");
-                        if (childResult3 != null)
+                        var purchaseInvoiceColumns = cn.Query("PRAGMA table_info(Purchase_invoice)");
+                        if (purchaseInvoiceColumns != null)
                         {
                             // Purchase_invoice.amount marks this block as applied. The amount must
                             // be added before the update that fills it.
-                            if (childResult3.Where(s => s.name == "amount").Count() == 0)
+                            if (purchaseInvoiceColumns.Where(s => s.name == "amount").Count() == 0)
                             {
                                 //Please mention mandatorily in this manner 
                                 //Begin
@@ -235,11 +235,11 @@ namespace InventoryPlus
                                 //End
                             }
                         }
-                        var childResult4 = cn.Query("PRAGMA table_info(defaults)");
-                        if (childResult4 != null)
+                        var defaultsColumns = cn.Query("PRAGMA table_info(defaults)");
+                        if (defaultsColumns != null)
                         {
                             // This block holds one column and is guarded by that same column.
-                            if (childResult4.Where(s => s.name == "free_qty_include_in_stock").Count() == 0)
+                            if (defaultsColumns.Where(s => s.name == "free_qty_include_in_stock").Count() == 0)
                             {
                                 //Please mention mandatorily in this manner 
                                 //Begin
@@ -247,13 +247,13 @@ namespace InventoryPlus
                                 //End
                             }
                         }
-                        var childResult5 = cn.Query("PRAGMA table_info(Tax_Informations)");
-                        if (childResult5 != null)
+                        var taxInformationsColumns = cn.Query("PRAGMA table_info(Tax_Informations)");
+                        if (taxInformationsColumns != null)
                         {
                             // additional_tax_amount marks this block as applied. It creates the
                             // estimation tables that later blocks alter, so it must run before the
                             // Estimation_header and company blocks below.
-                            if (childResult5.Where(s => s.name == "additional_tax_amount").Count() == 0)
+                            if (taxInformationsColumns.Where(s => s.name == "additional_tax_amount").Count() == 0)
                             {
                                 //Please mention mandatorily in this manner 
                                 //Begin
@@ -363,13 +363,13 @@ namespace InventoryPlus
                                 //End
                             }
                         }
-                        var r1 = cn.Query("PRAGMA table_info(Estimation_header)");
-                        if (r1 != null)
+                        var estimationHeaderColumns = cn.Query("PRAGMA table_info(Estimation_header)");
+                        if (estimationHeaderColumns != null)
                         {
                             // The guard is checked on Estimation_header, a table created by an
                             // earlier block in this same method. On an old database it therefore
                             // exists only after that block has run above.
-                            if (r1.Where(s => s.name == "price_Id").Count() == 0)
+                            if (estimationHeaderColumns.Where(s => s.name == "price_Id").Count() == 0)
                             {
                                 cn.Execute("alter TABLE Estimation_header ADD price_Id INTEGER; ");
                                 cn.Execute("alter TABLE Purchase_header ADD price_Id INTEGER; ");
@@ -379,13 +379,13 @@ namespace InventoryPlus
                                 cn.Execute("update SMS_Settings set serverURL1='http://sms.provider.example/api/'; ");
                             }
                         }
-                        var r2 = cn.Query("PRAGMA table_info(company)");
-                        if (r2 != null)
+                        var companyColumns = cn.Query("PRAGMA table_info(company)");
+                        if (companyColumns != null)
                         {
                             // company.state marks this large block as applied. Many statements
                             // here alter tables created by earlier blocks, such as
                             // Estimation_details, so this block must stay after them.
-                            if (r2.Where(s => s.name == "state").Count() == 0)
+                            if (companyColumns.Where(s => s.name == "state").Count() == 0)
                             {
                                 cn.Execute("alter TABLE company ADD state NVARCHAR (200);");
                                 cn.Execute("alter TABLE company ADD country NVARCHAR (200);");
@@ -413,10 +413,10 @@ namespace InventoryPlus
                                 // already exist even when company.state is missing. The insert
                                 // below names this column, so the column must exist before that
                                 // insert.
-                                var r3 = cn.Query("PRAGMA table_info(Locations)");
-                                if (r3 != null)
+                                var locationsColumns = cn.Query("PRAGMA table_info(Locations)");
+                                if (locationsColumns != null)
                                 {
-                                    if (r3.Where(s => s.name == "is_deleted").Count() == 0)
+                                    if (locationsColumns.Where(s => s.name == "is_deleted").Count() == 0)
                                     {
                                         cn.Execute("alter TABLE Locations ADD is_deleted BOOLEAN;");
                                     }
@@ -511,13 +511,13 @@ namespace InventoryPlus
 
                             }
                         }
-                        var s3 = cn.Query("PRAGMA table_info(Sales_header)");
-                        if (s3 != null)
+                        salesHeaderColumns = cn.Query("PRAGMA table_info(Sales_header)");
+                        if (salesHeaderColumns != null)
                         {
                             // Sales_header.delivery_charge marks this block as applied. It alters
                             // BOM_Header and Locations, which are created or prepared by earlier
                             // blocks, so it must run after them.
-                            if (s3.Where(s => s.name == "delivery_charge").Count() == 0)
+                            if (salesHeaderColumns.Where(s => s.name == "delivery_charge").Count() == 0)
                             {
                                 cn.Execute("alter TABLE defaults ADD delivery_charge_heade INTEGER;");
                                 cn.Execute("alter TABLE Sales_header ADD delivery_charge NUMERIC;");
@@ -542,12 +542,12 @@ namespace InventoryPlus
                                 cn.Execute("update RegisterationInfo set Salt='SALT_PLACEHOLDER';");
                             }
                         }
-                        var r4 = cn.Query("PRAGMA table_info(Item_uom)");
-                        if (r4 != null)
+                        var itemUomColumns = cn.Query("PRAGMA table_info(Item_uom)");
+                        if (itemUomColumns != null)
                         {
                             // Item_uom.barcode marks this block as applied. Report Ids 34 and 35
                             // are fixed, so these inserts rely on the guard to avoid duplicates.
-                            if (r4.Where(s => s.name == "barcode").Count() == 0)
+                            if (itemUomColumns.Where(s => s.name == "barcode").Count() == 0)
                             {
                                 cn.Execute("alter TABLE Item_uom ADD barcode VARCHAR(50); ");
                                 cn.Execute("INSERT INTO Reports_Info (Id, name, report_type, file, draft_file, is_draft, permission, filename, modifiedBy, modifiedOn) VALUES (34, 'Trading Account', 4, NULL, NULL, NULL, NULL, 'rptTradingAccount.repx', 1, datetime('2018-01-09 10:00:00')); ");

@@ -21,14 +21,14 @@ namespace InventoryPlus
                 {
                     try
                     {
-                        var isColumnExists = conn.Query(@"PRAGMA table_info(Purchase_invoice)");
-                        if (isColumnExists != null)
+                        var columns = conn.Query(@"PRAGMA table_info(Purchase_invoice)");
+                        if (columns != null)
                         {
                             // The missing selling_rate column marks a database that has not run
                             // this block yet. Once the column exists the whole block is skipped,
                             // which keeps a repeated run from adding the column again or
                             // reapplying the rate and lc changes.
-                            if (isColumnExists.Where(s => s.name == "selling_rate").Count() == 0)
+                            if (columns.Where(s => s.name == "selling_rate").Count() == 0)
                             {
                                 // The three statements starting here must run in this order:
                                 // selling_rate takes the old rate, rate takes the old lc, and only
@@ -50,9 +50,9 @@ namespace InventoryPlus
 
                                 // Reports_Info is rebuilt rather than altered, copying each column
                                 // by name into the new layout. more_info is absent from the copy
-                                // list and starts out NULL for every existing report. Foreign key
-                                // enforcement is switched off during the swap so the drop and
-                                // recreate are allowed, and it is switched back on at the end.
+                                // list and starts out NULL for every existing report. The
+                                // foreign_keys pragmas change nothing here: SQLite ignores that
+                                // pragma inside an open transaction.
                                 conn.Execute(@"PRAGMA foreign_keys = 0;
                                         CREATE TABLE sqlitestudio_temp_table AS SELECT *   FROM Reports_Info;
                                         DROP TABLE Reports_Info;
@@ -133,13 +133,13 @@ namespace InventoryPlus
                         }
 
 
-                        isColumnExists = conn.Query(@"PRAGMA table_info(Heads)");
-                        if (isColumnExists != null)
+                        columns = conn.Query(@"PRAGMA table_info(Heads)");
+                        if (columns != null)
                         {
                             // The note column on Heads marks this block as already applied. Every
                             // later ALTER and INSERT in it assumes the block has never run on this
                             // file.
-                            if (isColumnExists.Where(s => s.name == "note").Count() == 0)
+                            if (columns.Where(s => s.name == "note").Count() == 0)
                             {
                                 conn.Execute(@"alter TABLE Heads ADD note VARCHAR(5000);");
                                 conn.Execute(@"alter TABLE Heads ADD max_credit_limit NUMERIC;");
@@ -162,13 +162,13 @@ namespace InventoryPlus
                                 // The company row is reloaded from this connection so that Period
                                 // and CompanyIdentity, used below to match neighbouring year
                                 // files, are read from the database being upgraded. A database
-                                // with no company row leaves this null, and the Period access
-                                // below then throws, which rolls the upgrade back.
+                                // with no company row leaves this null; the Period access inside
+                                // the per-file try below then throws there and skips that file.
                                 GlobalProperty.Instance.CompanySettings = conn.Query<company>("select * from company").FirstOrDefault();
-                                var databaseFile = new System.IO.DirectoryInfo(System.IO.Path.GetDirectoryName(DbInstnace.DBCompanyNamePath));
+                                var databaseFolder = new System.IO.DirectoryInfo(System.IO.Path.GetDirectoryName(DbInstnace.DBCompanyNamePath));
                                 // Every .ims file in the same folder as the current database is
                                 // scanned for the company's previous and next financial years.
-                                foreach (System.IO.FileInfo file in databaseFile.GetFiles("*.ims"))
+                                foreach (System.IO.FileInfo file in databaseFolder.GetFiles("*.ims"))
                                 {
                                     // A file that cannot be opened or queried is skipped, so a
                                     // foreign or damaged file does not abort the upgrade.
@@ -189,7 +189,7 @@ namespace InventoryPlus
                                             // current period of 2019-04-01 accepts only
                                             // 2018-04-01.
                                             var fyPrevYear = conn1.Query<company>("select CompanyIdentity,Period from company where Period < date('" + GlobalProperty.Instance.CompanySettings.Period.ConvertToDbStringDateOnly() + "') limit 1").FirstOrDefault();
-                                            if (fyPrevYear != null && !string.IsNullOrWhiteSpace(fyPrevYear    .CompanyIdentity) && fyPrevYear.CompanyIdentity == GlobalProperty.Instance.CompanySettings.CompanyIdentity)
+                                            if (fyPrevYear != null && !string.IsNullOrWhiteSpace(fyPrevYear.CompanyIdentity) && fyPrevYear.CompanyIdentity == GlobalProperty.Instance.CompanySettings.CompanyIdentity)
                                             {
                                                 if ((GlobalProperty.Instance.CompanySettings.Period.Date).AddYears(-1) == fyPrevYear.Period.Date) {
                                                     // Only the file name is stored, not the full path,
@@ -253,13 +253,13 @@ namespace InventoryPlus
 
                         }
 
-                        isColumnExists = conn.Query(@"PRAGMA table_info(Purchase_header)");
-                        if (isColumnExists != null)
+                        columns = conn.Query(@"PRAGMA table_info(Purchase_header)");
+                        if (columns != null)
                         {
                             // The createdBy column on Purchase_header marks this block as already
                             // applied. The BS_GROUP, theme and report_type updates below only run
                             // together with these column additions.
-                            if (isColumnExists.Where(s => s.name == "createdBy").Count() == 0)
+                            if (columns.Where(s => s.name == "createdBy").Count() == 0)
                             {
                                 conn.Execute(@"alter TABLE Purchase_header ADD createdBy INTEGER;");
                                 conn.Execute(@"alter TABLE Purchase_header ADD createdOn DATETIME;");

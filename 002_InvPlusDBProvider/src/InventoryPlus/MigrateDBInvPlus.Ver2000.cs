@@ -34,12 +34,12 @@ namespace InventoryPlus
                 {
                     try
                     {
-                        var res2000 = cn.Query<dynamic>("PRAGMA table_info(Locations)");
+                        var locationsColumns = cn.Query<dynamic>("PRAGMA table_info(Locations)");
                         // The presence of the "under" column marks this step as done. Every
                         // statement in the block assumes no other column or row it adds exists
                         // yet.
-                        if (res2000 != null)
-                            if (res2000.Where(s => s.name == "under").Count() == 0)
+                        if (locationsColumns != null)
+                            if (locationsColumns.Where(s => s.name == "under").Count() == 0)
                             {
                                 cn.Execute("alter TABLE Locations ADD under INTEGER; ");
 
@@ -74,7 +74,7 @@ namespace InventoryPlus
                                 // Opening balances are posted on the company's period date. If the
                                 // company table has no row this is null, and every head's insert
                                 // below fails and is only logged.
-                                var period = cn.Query<company>("select Period from company limit 1").FirstOrDefault();
+                                var companyRow = cn.Query<company>("select Period from company limit 1").FirstOrDefault();
 
                                 var hds = cn.Query<Heads>("select * from Heads where is_deleted=0").ToList();
 
@@ -102,7 +102,7 @@ namespace InventoryPlus
                                             var sbob = new StringBuilder();
                                             // Missing audit fields fall back to user 1 and the
                                             // current time, so the row always has values for them.
-                                            sbob.AppendLine(" insert into cashbook (Branch_Id,date, Head_Id, debit, credit,  vrano, vratype,createdOn,createdBy, modifiedBy, modifiedOn) values (1, date('" + period.Period.Date.ConvertToDbStringDateOnly() + "'), " + h.Head_Id.ToString() + ", " + ob.debit.GetValueOrDefault(0).ToString(CultureInfo.InvariantCulture) + "," + ob.credit.GetValueOrDefault(0).ToString(CultureInfo.InvariantCulture) + ", '" + ob.vrano + "', '" + ob.vratype + "', datetime('" + (h.createdOn ?? DateTime.Now).ConvertToDbString() + "'), " + (h.createdBy ?? 1).ToString() + ", " + (h.modifiedBy ?? 1).ToString() + ", datetime('" + (h.modifiedOn ?? DateTime.Now).ConvertToDbString() + "') );");
+                                            sbob.AppendLine(" insert into cashbook (Branch_Id,date, Head_Id, debit, credit,  vrano, vratype,createdOn,createdBy, modifiedBy, modifiedOn) values (1, date('" + companyRow.Period.Date.ConvertToDbStringDateOnly() + "'), " + h.Head_Id.ToString() + ", " + ob.debit.GetValueOrDefault(0).ToString(CultureInfo.InvariantCulture) + "," + ob.credit.GetValueOrDefault(0).ToString(CultureInfo.InvariantCulture) + ", '" + ob.vrano + "', '" + ob.vratype + "', datetime('" + (h.createdOn ?? DateTime.Now).ConvertToDbString() + "'), " + (h.createdBy ?? 1).ToString() + ", " + (h.modifiedBy ?? 1).ToString() + ", datetime('" + (h.modifiedOn ?? DateTime.Now).ConvertToDbString() + "') );");
                                             cn.Execute(sbob.ToString());
                                         }
                                         catch (Exception ex)
@@ -147,11 +147,11 @@ namespace InventoryPlus
                                 cn.Execute("delete from Layout_Info where layout_type==" + (int)Common.FormType.SalesInvoiceFactory + ";");
                             }
 
-                        var res2010 = cn.Query<dynamic>("PRAGMA table_info(Sales_invoice)");
+                        var salesInvoiceColumns = cn.Query<dynamic>("PRAGMA table_info(Sales_invoice)");
                         // The discount_coupon_amount column on Sales_invoice marks this step as
                         // done.
-                        if (res2010 != null)
-                            if (res2010.Where(s => s.name == "discount_coupon_amount").Count() == 0)
+                        if (salesInvoiceColumns != null)
+                            if (salesInvoiceColumns.Where(s => s.name == "discount_coupon_amount").Count() == 0)
                             {
                                 cn.Execute("alter TABLE Sales_invoice ADD discount_coupon_amount INTEGER;");
                                 cn.Execute("alter TABLE Discount_Coupon ADD allow_multiple_discount BOOLEAN;");
@@ -174,10 +174,10 @@ namespace InventoryPlus
                                 cn.Execute(@"CREATE INDEX coverIndex_Purchase_Item_Units ON Purchase_Item_Units ( Item_Id );");
                             }
 
-                        var res2150 = cn.Query<dynamic>("PRAGMA table_info(Heads)");
+                        var headsColumns = cn.Query<dynamic>("PRAGMA table_info(Heads)");
                         // The Home_Branch_Id column marks this last step as done.
-                        if (res2150 != null)
-                            if (res2150.Where(s => s.name == "Home_Branch_Id").Count() == 0)
+                        if (headsColumns != null)
+                            if (headsColumns.Where(s => s.name == "Home_Branch_Id").Count() == 0)
                             {
                                 cn.Execute("alter TABLE Heads ADD Home_Branch_Id INTEGER;");
                                 // Every existing head is assigned to branch 1.

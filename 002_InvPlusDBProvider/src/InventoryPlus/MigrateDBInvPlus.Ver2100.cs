@@ -26,15 +26,15 @@ namespace InventoryPlus {
                 // either applies together or is undone together.
                 using (var transaction = connection.BeginTransaction()) {
                     try {
-                        var column_with_name = connection.Query("PRAGMA table_info(Sales_invoice)", null);
+                        var columns = connection.Query("PRAGMA table_info(Sales_invoice)");
 
-                        if (column_with_name != null) {
+                        if (columns != null) {
                             // The presence of compound_additional_tax on Sales_invoice is the only
                             // check for this whole group. The other ALTERs and the SystemParameter
                             // insert are assumed to be absent when it is missing. A partial
                             // earlier run cannot leave them half applied, because a failure rolls
                             // the group back together with the marker column.
-                            if (column_with_name.Where(s => s.name == "compound_additional_tax").Count() == 0) {
+                            if (columns.Where(s => s.name == "compound_additional_tax").Count() == 0) {
                                 // ADD COLUMN leaves existing rows with NULL in the new column,
                                 // because no default is given.
                                 connection.Execute(@"alter TABLE Sales_invoice ADD compound_additional_tax BOOLEAN; ");
@@ -57,13 +57,13 @@ namespace InventoryPlus {
                         }
 
                         // The same column listing is reused here for BOM_Details.
-                        column_with_name = connection.Query("PRAGMA table_info(BOM_Details)", null);
+                        columns = connection.Query("PRAGMA table_info(BOM_Details)");
 
-                        if (column_with_name != null) {
+                        if (columns != null) {
                             // The presence of uom on BOM_Details marks the whole group as applied,
                             // in the same way as the Sales_invoice check above. The other columns
                             // and the backfill below run only when it is missing.
-                            if (column_with_name.Where(s => s.name == "uom").Count() == 0) {
+                            if (columns.Where(s => s.name == "uom").Count() == 0) {
                                 connection.Execute(@"alter TABLE BOM_Details ADD uom  INTEGER;");
                                 // Users and Item_groups get their new columns under the
                                 // BOM_Details marker. They are not checked on their own.
@@ -98,14 +98,14 @@ namespace InventoryPlus {
 
                         // Sales_header's column list decides whether the schema rebuild block
                         // below runs.
-                        column_with_name = connection.Query("PRAGMA table_info(Sales_header)", null);
-                        if (column_with_name != null) {
+                        columns = connection.Query("PRAGMA table_info(Sales_header)");
+                        if (columns != null) {
                             // The presence of CurrencyConvertionRate marks this whole block as
                             // done, including every table rebuild below. If any rebuild fails, the
                             // rollback also removes this column, so the block runs again in full
                             // on the next attempt. Re-running is only safe because every step up
                             // to the commit shares one transaction.
-                            if (column_with_name.Where(s => s.name == "CurrencyConvertionRate").Count() == 0) {
+                            if (columns.Where(s => s.name == "CurrencyConvertionRate").Count() == 0) {
                                 connection.Execute(@"alter TABLE Sales_header ADD CurrencyConvertionRate NUMERIC; ");
                                 // SystemParameterID 51 is fixed in the same way and is tied to
                                 // this block's marker column. Its value is a pipe separated list

@@ -110,8 +110,8 @@ namespace InventoryPlus
                             cnn.Execute(@"alter TABLE defaults ADD brokerage_rate_type   INTEGER");
                             cnn.Execute(@"alter TABLE defaults ADD brokerage_rate        NUMERIC");
                             cnn.Execute(@"alter TABLE defaults ADD brokerage_label       VARCHAR (50) ");
-                            // The column DEFAULT covers rows inserted later. This update also
-                            // fills the rows that already exist.
+                            // Existing rows already read the column DEFAULT of 1; this update
+                            // also stores it in them.
                             cnn.Execute(@"update defaults set salesBill_Format = 1 ");
 
                             cnn.Execute(@"alter TABLE Backup_details ADD restoreToFileName VARCHAR (100)  ");
@@ -162,8 +162,7 @@ namespace InventoryPlus
                         }
 
 
-                    // This adds the code column on its own. The same marker is checked again
-                    // further down.
+                    // This block adds only the code column, which is also its marker.
                     columns = cnn.Query("PRAGMA table_info(Items)");
                     if (columns != null)
                         if (columns.Where(s => s.name == "code").Count() == 0)

@@ -56,7 +56,7 @@ namespace InventoryPlus {
                             }
                         }
 
-                        // The same column listing is reused here for BOM_Details.
+                        // The same variable now holds BOM_Details' columns.
                         columns = connection.Query("PRAGMA table_info(BOM_Details)");
 
                         if (columns != null) {
@@ -437,7 +437,7 @@ namespace InventoryPlus {
                                 // which in SQLite is an alias for the rowid. Duplicate Branch_Id
                                 // values in the old rows make the copy back fail and roll back the
                                 // upgrade. A NULL Branch_Id would be given a generated key
-                                // instead. receiptno is NOT NULL, so an old row with an empty
+                                // instead. receiptno is NOT NULL, so an old row with a NULL
                                 // receiptno also aborts the upgrade.
                                 connection.Execute(@"CREATE TABLE sqlitestudio_temp_table AS SELECT * FROM defaults;
 
